@@ -272,10 +272,9 @@ using SHDocVw;
 			
 			//логика upload с параметаром!!! 1 пакет грузится в однопоточном приложении
 			MethodInvoker mi = new MethodInvoker(this.RunUpLoadStart);
-			// Queues RunUpLoadStart on ConfView's thread; EndInvoke blocks until it has run, so
+			// Runs RunUpLoadStart on ConfView's thread (Mono's EndInvoke there would wait forever), so
 			// the upload has been started before this method returns.
-			IAsyncResult ir = MDICont.ConfView.BeginInvoke(mi);
-			MDICont.ConfView.EndInvoke(ir);
+			MDICont.ConfView.Invoke(mi);
 
 			System.Threading.Thread.Sleep(100);//уберем лагу на создание первого потока
 		}

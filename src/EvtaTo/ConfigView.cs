@@ -20,7 +20,7 @@ namespace EvtaTo
 	/// Form that holds the search options and the Start and Stop controls, and drives the upload
 	/// loop.
 	/// </summary>
-	public class UpLoadView : EvtaTo.MdiChildBase
+	public class ConfigView : EvtaTo.MdiChildBase
 	{
 		private System.Windows.Forms.Button btnStartUpload;
 		private System.Windows.Forms.TextBox txtKeyword;
@@ -75,8 +75,31 @@ private System.Windows.Forms.GroupBox grpSearchPAram;
 /// so a source already playing ends through PlayEnd rather than through this flag.
 /// </summary>
 bool StopUpload = false;
+		/// <summary>
+		/// The upload settings: AppCont loads them at start and saves them at exit, LoadData shows
+		/// them and SaveData takes the controls' values back when an upload starts.
+		/// </summary>
+		public static JobsUploadParams JobsParams = new JobsUploadParams();
+		/// <summary>
+		/// Run on the view's thread when an upload ends; the command line starts its next set there.
+		/// </summary>
+		public MethodInvoker OnUplEndMetod = null;
+		/// <summary>
+		/// True from Start until the run's end; RunJobs collects the ids of the jobs its players saved.
+		/// </summary>
+		bool UploadRun = false;
+		System.Collections.ArrayList RunJobs = new System.Collections.ArrayList();
+		HTDB dbobj = new HTDB();
 
-		public UpLoadView()
+		/// <summary>
+		/// True while a player runs.
+		/// </summary>
+		public bool CP_EXIST
+		{
+			get { return CurrentPlayer != null || UploadRun; }
+		}
+
+		public ConfigView()
 		{
 			//
 			// Required for Windows Form Designer support
@@ -84,6 +107,60 @@ bool StopUpload = false;
 			InitializeComponent();
 
 			LoadChBxLists();
+			LoadData();
+		}
+
+		/// <summary>
+		/// JobsParams into the controls. A state not in the list leaves the checked one as it is;
+		/// UploadSrcSubsetID has no control.
+		/// </summary>
+		public void LoadData()
+		{
+			txtKeyword.Text = JobsParams.KeyWord;
+			int i = chbxListJobLocation.Items.IndexOf(JobsParams.LocationState);
+			if (i >= 0)
+				chbxListJobLocation.SetItemChecked(i, true);
+			txtCity.Text = JobsParams.LocationCity;
+			for (i = 0; i < chbxListJobSource.Items.Count; i++)
+				chbxListJobSource.SetItemChecked(i, Array.IndexOf(JobsParams.JobSources, chbxListJobSource.Items[i]) >= 0);
+			chbxUpLoadMax.Checked = JobsParams.UploadMax;
+			if (JobsParams.UploadedJobsMax > 0)
+				txtMaxJobsNumber.Text = JobsParams.UploadedJobsMax.ToString();
+			chbxDeleteEvtaTo.Checked = JobsParams.DeleteOldJobs;
+			chbxDeleteEvtaToInclSaved.Checked = JobsParams.DeleteInclSaved;
+			chbxShowIE.Checked = JobsParams.IEVisible;
+			chbxSaveToSubset.Checked = JobsParams.SaveToSubset;
+			txtSubsetName.Text = JobsParams.SubsetName;
+			chbxCleanSubset.Checked = JobsParams.CleanSubset;
+		}
+
+		/// <summary>
+		/// The controls' values into JobsParams, so the saved settings are the last ones used.
+		/// </summary>
+		public void SaveData()
+		{
+			JobsParams.KeyWord = txtKeyword.Text;
+			JobsParams.LocationState = (chbxListJobLocation.CheckedItems.Count != 0)?(string)chbxListJobLocation.CheckedItems[0]:"";
+			JobsParams.LocationCity = txtCity.Text;
+			JobsParams.JobSources = new string[chbxListJobSource.CheckedItems.Count];
+			chbxListJobSource.CheckedItems.CopyTo(JobsParams.JobSources, 0);
+			JobsParams.UploadMax = chbxUpLoadMax.Checked;
+			JobsParams.UploadedJobsMax = ut.GetInt(txtMaxJobsNumber.Text);
+			JobsParams.DeleteOldJobs = chbxDeleteEvtaTo.Checked;
+			JobsParams.DeleteInclSaved = chbxDeleteEvtaToInclSaved.Checked;
+			JobsParams.IEVisible = chbxShowIE.Checked;
+			JobsParams.SaveToSubset = chbxSaveToSubset.Checked;
+			JobsParams.SubsetName = txtSubsetName.Text;
+			JobsParams.CleanSubset = chbxCleanSubset.Checked;
+		}
+
+		/// <summary>
+		/// Loads the settings set saved under that name (DialogAllSettings) and shows it.
+		/// </summary>
+		public void AllSettingsLoad(string name)
+		{
+			JobsParams = JobsUploadParams.Load(DialogAllSettings.FileName(name));
+			LoadData();
 		}
 
 		/// <summary>
@@ -605,7 +682,7 @@ bool StopUpload = false;
 			if (e.NewValue == CheckState.Checked) 
 			{
 				chbxListJobLocation.BeginUpdate();
-				foreach (int i in chbxListJobLocation.CheckedIndices)
+				foreach (int i in new System.Collections.ArrayList(chbxListJobLocation.CheckedIndices))
 				{
 					chbxListJobLocation.SetItemChecked( i, false);
 				}
@@ -703,6 +780,9 @@ bool StopUpload = false;
 		/// </summary>
 		public void UpLoadStart()
 		{
+			SaveData();
+			UploadRun = true;
+			RunJobs.Clear();
 			StatusText("Upload started:");
 			this.pictureBox1.Visible = true;
 			System.Threading.WaitCallback waitCallback = new System.Threading.WaitCallback(this.UpLoadStartCallBack);
@@ -793,6 +873,7 @@ bool StopUpload = false;
 				ut.Trace("UpLoadStart" , "loop end i=" + i.ToString(), ut.l.page);
 				// Clearing the reference makes Stop and Show IE ignore the finished player, and
 				// the forced collection finalizes it before the next source starts.
+				RunJobs.AddRange(CurrentPlayer.SavedIDs);
 				CurrentPlayer = null;
 				GC.Collect();
 				GC.WaitForPendingFinalizers();
@@ -803,6 +884,48 @@ bool StopUpload = false;
 			this.btnStartUpload.Enabled = true;
 			this.pictureBox1.Visible = false;
 
+			if (JobsParams.SaveToSubset)
+			{
+				int sid = ResultSubset();
+				foreach (int did in RunJobs)
+					dbobj.SubsetAddJob(sid, did);
+			}
+			UploadEnd();
+		}
+
+		/// <summary>
+		/// The upload from folder UploadSrcSubsetID instead of the job sites: files its jobs that
+		/// match the keyword (and the state and city when set) into the Subset Name folder, which is
+		/// the destination whether Save to Subset is checked or not.
+		/// </summary>
+		public void UploadFromSubset()
+		{
+			SaveData();
+			int n = dbobj.SubsetAddMatching(JobsParams.UploadSrcSubsetID, ResultSubset(), JobsParams.KeyWord, JobsParams.LocationState, JobsParams.LocationCity);
+			StatusText("Upload from subset: " + n + " jobs");
+			UploadEnd();
+		}
+
+		/// <summary>
+		/// The Subset Name folder, created when new and emptied first when Clean is checked.
+		/// </summary>
+		int ResultSubset()
+		{
+			int sid = 0;
+			dbobj.SubsetID(JobsParams.SubsetName, ref sid);
+			if (JobsParams.CleanSubset)
+				dbobj.SubsetClean(sid);
+			return sid;
+		}
+
+		/// <summary>
+		/// Ends a run: OnUplEndMetod is queued to the view's thread, as the run may end on a pool thread.
+		/// </summary>
+		void UploadEnd()
+		{
+			UploadRun = false;
+			if (OnUplEndMetod != null)
+				BeginInvoke(OnUplEndMetod);
 		}
 
 		private void pictureBox1_Click(object sender, System.EventArgs e)
