@@ -90,8 +90,6 @@ namespace IXHT
 		/// </summary>
 		public void Play(string script)
 		{
-			PlayEnd = false;
-			UploadedJobsCurent = 0;
 			startTime = Environment.TickCount;
 			endTime = 0;
 			Thread t = new Thread(delegate() { Run(script); });
@@ -146,7 +144,7 @@ namespace IXHT
 		/// <summary>Saves one job (website = JobWebSite); counts it and stops at UploadedJobsMax.</summary>
 		bool SaveJob(Hashtable fields)
 		{
-			
+			fields["website"] = JobWebSite;
 			HTDB db = new HTDB();
 			int id = db.JobSave(fields);
 			db.CloseConnection();
