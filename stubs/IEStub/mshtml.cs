@@ -210,12 +210,15 @@ namespace mshtml
 
 		/// <summary>
 		/// "value" is the form value: a select's selected (else first) option, a textarea's text,
-		/// an input's value attribute ("" when absent). Other names: the attribute, null when absent.
+		/// an input's value attribute ("" when absent). Other names: the attribute, entities decoded, null when absent.
 		/// </summary>
 		public object getAttribute(string strAttributeName, int lFlags = 0)
 		{
 			if (!string.Equals(strAttributeName, "value", StringComparison.OrdinalIgnoreCase))
-				return node.GetAttributeValue(strAttributeName, null);
+			{
+				string a = node.GetAttributeValue(strAttributeName, null);
+				return a == null ? null : HtmlEntity.DeEntitize(a);
+			}
 			if (node.Name == "textarea")
 				return HtmlEntity.DeEntitize(node.InnerText);
 			if (node.Name == "select")
