@@ -5,10 +5,16 @@ set -u
 cd "$(dirname "$0")/.."
 dotnet build tests/Tests.csproj -nologo -v q || exit 1
 export MONO_IOMAP=all
+rm -f out/tests/TestResult.xml
 runner=$(ls ~/.nuget/packages/nunit.consolerunner/*/tools/nunit3-console.exe | tail -n 1)
 x=""; [ -n "${DISPLAY:-}" ] || x="xvfb-run -a"
-$x mono "$runner" out/tests/Tests.dll --inprocess --noheader --result=out/tests/TestResult.xml "$@"
+# The run's output goes through a file, so a server that a failed test left running cannot hold
+# this script's output open; such servers are ended afterwards.
+$x mono "$runner" out/tests/Tests.dll --inprocess --noheader --result=out/tests/TestResult.xml "$@" \
+	> out/tests/run.log 2>&1 < /dev/null
 rc=$?
+cat out/tests/run.log
+pkill -f "$(pwd)/stubs/" ; pkill -f "aiosmtpd -n -l 127.0.0.1:"
 line=$(grep -o '<test-run [^>]*>' out/tests/TestResult.xml 2>/dev/null | head -n 1)
 passed=$(echo "$line" | sed -n 's/.* passed="\([0-9]*\)".*/\1/p')
 failed=$(echo "$line" | sed -n 's/.* failed="\([0-9]*\)".*/\1/p')
