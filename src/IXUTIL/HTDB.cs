@@ -111,6 +111,14 @@ namespace IXUTIL
 			return DateTime.Now.ToString(DtFmt, CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>A search of every job in folder id: no filter, any time.</summary>
+		static JobsViewParams Folder(int id)
+		{
+			JobsViewParams vp = new JobsViewParams();
+			vp.SubsetID = id;
+			return vp;
+		}
+
 		/// <summary>The WHERE clause for vp's folder, field filters and date range (every page).</summary>
 		static string Where(JobsViewParams vp, List<object> a)
 		{
@@ -210,8 +218,8 @@ namespace IXUTIL
 		/// <summary>Deletes the folder's jobs (every job for the Inbox) from every folder.</summary>
 		public void SubsetDeleteJobs(int id)
 		{
-			string jobs = id == 1 ? "SELECT id FROM data" : "SELECT did FROM SUBSETREF WHERE sid=@p0";
-			ExecSql("DELETE FROM data WHERE id IN (" + jobs + "); DELETE FROM SUBSETREF WHERE did NOT IN (SELECT id FROM data)", id);
+			List<object> a = new List<object>();
+			ExecSql("DELETE FROM data" + Where(Folder(id), a) + "; DELETE FROM SUBSETREF WHERE did NOT IN (SELECT id FROM data)", a.ToArray());
 			Touch(id);
 		}
 
@@ -259,7 +267,7 @@ namespace IXUTIL
 		public int SubsetCopy(int fromId, int toId)
 		{
 			List<object> a = new List<object>();
-			return AddRefs(toId, "SELECT id FROM data" + (fromId == 1 ? "" : " WHERE id IN (SELECT did FROM SUBSETREF WHERE sid=" + P(a, fromId) + ")"), a);
+			return AddRefs(toId, "SELECT id FROM data" + Where(Folder(fromId), a), a);
 		}
 
 		public int SubsetAddSearch(JobsViewParams vp, int toId)
@@ -274,8 +282,7 @@ namespace IXUTIL
 		/// </summary>
 		public int SubsetAddMatching(int fromId, int toId, string keyword, string state, string city)
 		{
-			JobsViewParams vp = new JobsViewParams();
-			vp.SubsetID = fromId;
+			JobsViewParams vp = Folder(fromId);
 			vp.Filter1Fld = "location";
 			vp.Filter1Val = city;
 			List<object> a = new List<object>();
