@@ -1,6 +1,8 @@
 // Tests of the main window and the forms it opens, driven as the program drives them (under Xvfb,
-// through the stand-in browser): a Jobs View of a folder, its details splitter, the job popup, the
-// Folders window, the help window, the window's saved place and the update check.
+// through the stand-in browser): a Jobs View of a folder, its details splitter, its page used as its
+// user uses it (clicks in the stand-in's view: sort, details, popup and its Next, F3/F2, a typed
+// filter and Search, the page size and a page link), the Folders window, the help window, the
+// window's saved place and the update check.
 using System;
 using System.Collections;
 using System.Drawing;
@@ -8,6 +10,7 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using EvtaTo;
 using IXUTIL;
@@ -51,10 +54,12 @@ namespace EvtaToTests
 			}
 		}
 
-		int Job(string title, int folder)
+		int Job(string title, int folder, string company = null, string location = null)
 		{
 			Hashtable h = new Hashtable();
 			h["jtitle"] = title;
+			h["company"] = company;
+			h["location"] = location;
 			h["jurl"] = "http://127.0.0.1/" + title;
 			int id = db.JobSave(h);
 			if (folder != 0)
@@ -79,12 +84,21 @@ namespace EvtaToTests
 			return d == null ? "" : d.body.innerText;
 		}
 
+		int Folder(string name)
+		{
+			int id = 0;
+			db.SubsetID(name, ref id);
+			return id;
+		}
+
+		/// <summary>Opens a Jobs View of the folder, past the view's 6-second guard against reloads.</summary>
 		JobsView Open(int folder)
 		{
 			m.Show();
 			m.StartJobsView(folder);
 			JobsView jv = (JobsView)m.MdiChildren[0];
 			Pump(() => PageText(jv.axWBJobList).Contains("Job in folder"));
+			typeof(JobsView).GetField("start", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(jv, DateTime.Now.AddSeconds(-10));
 			return jv;
 		}
 
@@ -120,28 +134,160 @@ namespace EvtaToTests
 			Assert.IsTrue(details.Visible);
 		}
 
-		[Test]
-		public void DoubleClickOnJob_ShowsItInThePopupAndReusesIt()
+		/// <summary>
+		/// The user's click (or double-click: a click, then the double-click) on the first place of
+		/// text after "after" in the browser's view.
+		/// </summary>
+		static void UserClick(AxSHDocVw.AxWebBrowser wb, string after, string text, bool dbl)
 		{
-			int id = 0;
-			db.SubsetID("Popup Folder", ref id);
-			int j1 = Job("Job in folder", id), j2 = Job("Second job", id);
-			JobsView jv = Open(id);
-			IHTMLDocument3 doc = (IHTMLDocument3)jv.axWBJobList.Document;
-			Action<int> dblClick = delegate(int job)
+			TextBox view = Find<TextBox>(wb);
+			int i = view.Text.IndexOf(text, view.Text.IndexOf(after) + after.Length);
+			Assert.GreaterOrEqual(i, 0, text + " in:\n" + view.Text);
+			Point p = view.GetPositionFromCharIndex(i);
+			foreach (string ev in dbl ? new string[] { "OnMouseClick", "OnMouseDoubleClick" } : new string[] { "OnMouseClick" })
+				typeof(Control).GetMethod(ev, BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X + 2, p.Y + 2, 0) });
+		}
+
+		/// <summary>Answers the stand-in's prompt, once it shows, with this text or option.</summary>
+		static void Answer(string value)
+		{
+			Timer t = new Timer();
+			t.Interval = 50;
+			t.Tick += delegate
 			{
-				((IHTMLElement)doc.getElementById("hdnVal1")).setAttribute("value", job.ToString(), 0);
-				IHTMLElement action = (IHTMLElement)doc.getElementById("hdnAction");
-				action.setAttribute("value", "DblClick", 0);
-				action.click();
+				foreach (Form f in Application.OpenForms)
+					if (f.Name == "IEStubPrompt")
+					{
+						t.Stop();
+						ComboBox c = Find<ComboBox>(f);
+						if (c != null)
+							c.SelectedIndex = c.Items.IndexOf(value);
+						else
+							Find<TextBox>(f).Text = value;
+						f.AcceptButton.PerformClick();
+						return;
+					}
 			};
-			dblClick(j1);
+			t.Start();
+		}
+
+		static AxSHDocVw.AxWebBrowser Details(JobsView jv)
+		{
+			foreach (Control c in jv.Controls)
+				if (c is AxSHDocVw.AxWebBrowser && c.Dock == DockStyle.Bottom)
+					return (AxSHDocVw.AxWebBrowser)c;
+			return null;
+		}
+
+		/// <summary>Waits for the list page to load again after a user action.</summary>
+		static void Reloaded(JobsView jv, Action act)
+		{
+			object doc = jv.axWBJobList.Document;
+			act();
+			Pump(() => jv.axWBJobList.Document != doc);
+			Assert.AreNotSame(doc, jv.axWBJobList.Document, "the page was not reloaded");
+		}
+
+		[Test]
+		public void ColumnHeadClick_SortsByIt()
+		{
+			int f = Folder("Sort");
+			Job("Job in folder", f, "Alpha");
+			Job("Second job", f, "Charlie");
+			Job("Third job", f, "Bravo");
+			JobsView jv = Open(f);
+			Reloaded(jv, () => UserClick(jv.axWBJobList, "Total:", "Company", false));
+			string page = PageText(jv.axWBJobList);
+			int a = page.IndexOf("Alpha"), b = page.IndexOf("Bravo"), c = page.IndexOf("Charlie");
+			Assert.That(a < b && b < c || c < b && b < a, page);
+		}
+
+		/// <summary>A Jobs View of a new folder with two jobs; rows gets their titles in the page's order.</summary>
+		JobsView TwoJobs(out string[] rows)
+		{
+			int f = Folder("Two");
+			Job("Job in folder", f, "Alpha");
+			Job("Second job", f, "Bravo");
+			JobsView jv = Open(f);
+			string page = PageText(jv.axWBJobList);
+			rows = page.IndexOf("Alpha") < page.IndexOf("Bravo") ? new string[] { "Job in folder", "Second job" } : new string[] { "Second job", "Job in folder" };
+			return jv;
+		}
+
+		[Test]
+		public void JobRowClick_ShowsItsDetailsBelow()
+		{
+			string[] rows;
+			JobsView jv = TwoJobs(out rows);
+			UserClick(jv.axWBJobList, "", "Bravo", false);
+			Pump(() => PageText(Details(jv)).Contains("Bravo"));
+			StringAssert.Contains("Job Title: Second job", PageText(Details(jv)));
+		}
+
+		[Test]
+		public void NextAndPreviousJobKeys_MoveThroughTheRows()
+		{
+			string[] rows;
+			JobsView jv = TwoJobs(out rows);
+			MenuItem next = null, prev = null;
+			foreach (MenuItem mi in jv.ContextMenu.MenuItems)
+			{
+				if (mi.Shortcut == Shortcut.F3) next = mi;
+				if (mi.Shortcut == Shortcut.F2) prev = mi;
+			}
+			foreach (string[] step in new string[][] { new string[] { "F3", rows[0] }, new string[] { "F3", rows[1] }, new string[] { "F2", rows[0] } })
+			{
+				(step[0] == "F3" ? next : prev).PerformClick();
+				Pump(() => PageText(Details(jv)).Contains("Job Title: " + step[1]));
+				StringAssert.Contains("Job Title: " + step[1], PageText(Details(jv)), step[0]);
+			}
+		}
+
+		[Test]
+		public void DoubleClickOnJob_OpensThePopupWhoseNextShowsTheNextJob()
+		{
+			string[] rows;
+			JobsView jv = TwoJobs(out rows);
+			UserClick(jv.axWBJobList, "", rows[0], true);
 			Assert.IsNotNull(m.PopUpWin);
-			Assert.AreEqual("Job in folder", m.PopUpWin.Text);
-			PopupView first = m.PopUpWin;
-			dblClick(j2);
-			Assert.AreSame(first, m.PopUpWin);
-			Assert.AreEqual("Second job", m.PopUpWin.Text);
+			PopupView popup = m.PopUpWin;
+			Assert.AreEqual(rows[0], popup.Text);
+			((Button)popup.Controls.Find("btnNext", true)[0]).PerformClick();
+			Assert.AreSame(popup, m.PopUpWin);
+			Assert.AreEqual(rows[1], popup.Text);
+		}
+
+		[Test]
+		public void FilterTypedAndSearch_NarrowsTheList()
+		{
+			int f = Folder("Filter");
+			Job("Job in folder", f, "Alpha", "Reston, VA");
+			Job("Second job", f, "Bravo", "Austin, TX");
+			JobsView jv = Open(f);
+			Answer("Reston");
+			UserClick(jv.axWBJobList, "[Location v]", "[", false);
+			Reloaded(jv, () => UserClick(jv.axWBJobList, "", "[Search]", false));
+			string page = PageText(jv.axWBJobList);
+			StringAssert.Contains("Alpha", page);
+			StringAssert.DoesNotContain("Bravo", page);
+			StringAssert.Contains("[Reston", Find<TextBox>(jv.axWBJobList).Text);
+		}
+
+		[Test]
+		public void PageSizeChosenAndPageLink_ShowTheSecondPage()
+		{
+			int f = Folder("Pages");
+			for (int i = 1; i <= 12; i++)
+				Job("Job in folder " + i, f);
+			JobsView jv = Open(f);
+			Answer("10");
+			Reloaded(jv, () => UserClick(jv.axWBJobList, "Page size:", "[", false));
+			StringAssert.Contains("Total:12", PageText(jv.axWBJobList));
+			Assert.AreEqual(10, jv.ViewParam.PageSize);
+			Reloaded(jv, () => UserClick(jv.axWBJobList, "", "2 Next", false));
+			Assert.AreEqual(2, jv.ViewParam.CurPage);
+			Assert.AreEqual(2, Regex.Matches(PageText(jv.axWBJobList), "Job in folder").Count);
 		}
 
 		[Test]

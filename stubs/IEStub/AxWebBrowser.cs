@@ -2,15 +2,19 @@
  * STAND-IN for AxSHDocVw.AxWebBrowser, the Windows Forms wrapper of Internet Explorer's WebBrowser
  * ActiveX control (and its event-argument classes and delegates). It renders nothing: after Navigate
  * returns it loads the page (file path, file:// or http URL), parses it into an mshtml document,
- * shows the page's text in a read-only text box, and raises IE's events in IE's order
- * (BeforeNavigate2, DownloadBegin, NavigateComplete2, TitleChange, DownloadComplete,
+ * runs the page's script, shows the page's text in a read-only text box, and raises IE's events in
+ * IE's order (BeforeNavigate2, DownloadBegin, NavigateComplete2, TitleChange, DownloadComplete,
  * DocumentComplete, ProgressChange(0,0); NavigateError instead of the middle when the page cannot
  * be loaded). It is a connection point container for SHDocVw.DWebBrowserEvents2: an advised sink
- * gets the same events as calls of its methods. It runs no page script.
+ * gets the same events as calls of its methods. Its user clicks and double-clicks the page's
+ * elements in the text (the innermost element under the mouse gets the event), types an input's
+ * new value or chooses a select's option in a small dialog, which raises the element's onchange.
+ * No layout, styles or images.
  */
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -45,6 +49,8 @@ namespace AxSHDocVw
 		public object Document { get; private set; }
 
 		private TextBox view = new TextBox();
+		/// <summary>Where each element's text lies in the view, outer elements first.</summary>
+		private List<mshtml.Span> spans = new List<mshtml.Span>();
 		private Dictionary<int, SHDocVw.DWebBrowserEvents2> sinks = new Dictionary<int, SHDocVw.DWebBrowserEvents2>();
 		private int nextCookie = 1;
 
@@ -54,7 +60,85 @@ namespace AxSHDocVw
 			view.ReadOnly = true;
 			view.ScrollBars = ScrollBars.Vertical;
 			view.Dock = DockStyle.Fill;
+			view.MouseClick += delegate(object s, MouseEventArgs e) { if (e.Button == MouseButtons.Left) User(e.Location, "click"); };
+			view.MouseDoubleClick += delegate(object s, MouseEventArgs e) { if (e.Button == MouseButtons.Left) User(e.Location, "dblclick"); };
 			Controls.Add(view);
+		}
+
+		private void Show(mshtml.HTMLDocumentClass doc)
+		{
+			spans.Clear();
+			view.Text = doc.View(spans);
+		}
+
+		/// <summary>
+		/// The user's click or double-click at p: raised on the innermost element there; a click on a
+		/// text input or select then asks for its new value and, when it changed, raises onchange.
+		/// </summary>
+		private void User(Point p, string type)
+		{
+			mshtml.HTMLDocumentClass doc = Document as mshtml.HTMLDocumentClass;
+			int i = view.GetCharIndexFromPosition(p);
+			mshtml.HTMLElementClass el = null;
+			foreach (mshtml.Span s in spans)
+				if (s.start <= i && i < s.end)
+					el = s.el;
+			if (doc == null || el == null)
+				return;
+			doc.Fire(el, type);
+			string kind = el.tagName == "INPUT" ? ((string)el.getAttribute("type") ?? "text").ToLower() : el.tagName;
+			if (type != "click" || Document != doc || kind != "text" && kind != "password" && kind != "SELECT" && kind != "TEXTAREA")
+				return;
+			string v = Ask(el);
+			if (v == null || v == el.value)
+				return;
+			el.value = v;
+			int top = view.GetCharIndexFromPosition(new Point(1, 1));
+			Show(doc);
+			view.Select(top, 0);
+			view.ScrollToCaret();
+			doc.Fire(el, "change");
+		}
+
+		/// <summary>A small dialog asking for an input's text or a select's option; null when cancelled.</summary>
+		private static string Ask(mshtml.HTMLElementClass el)
+		{
+			using (Form f = new Form())
+			{
+				f.Name = "IEStubPrompt";
+				f.Text = (string)el.getAttribute("title") ?? (el.id != "" ? el.id : el.tagName);
+				f.FormBorderStyle = FormBorderStyle.FixedDialog;
+				f.StartPosition = FormStartPosition.CenterScreen;
+				f.ClientSize = new Size(260, 70);
+				List<string> values = new List<string>();
+				Control input;
+				if (el.tagName == "SELECT")
+				{
+					ComboBox c = new ComboBox();
+					c.DropDownStyle = ComboBoxStyle.DropDownList;
+					foreach (HtmlAgilityPack.HtmlNode o in el.node.Descendants("option"))
+					{
+						c.Items.Add(HtmlAgilityPack.HtmlEntity.DeEntitize(o.InnerText).Trim());
+						values.Add(HtmlAgilityPack.HtmlEntity.DeEntitize(o.GetAttributeValue("value", o.InnerText)));
+					}
+					c.SelectedIndex = values.IndexOf(el.value);
+					input = c;
+				}
+				else
+					input = new TextBox { Text = el.value };
+				input.SetBounds(8, 8, 244, 20);
+				Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+				Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+				ok.SetBounds(96, 40, 75, 23);
+				cancel.SetBounds(177, 40, 75, 23);
+				f.Controls.AddRange(new Control[] { input, ok, cancel });
+				f.AcceptButton = ok;
+				f.CancelButton = cancel;
+				if (f.ShowDialog() != DialogResult.OK)
+					return null;
+				ComboBox list = input as ComboBox;
+				return list == null ? input.Text : list.SelectedIndex < 0 ? null : values[list.SelectedIndex];
+			}
 		}
 
 		public void BeginInit() {}
@@ -115,7 +199,16 @@ namespace AxSHDocVw
 			}
 			mshtml.HTMLDocumentClass doc = new mshtml.HTMLDocumentClass(this, html ?? "<html><head><title>Navigation Canceled</title></head><body>The page cannot be displayed: " + url + "</body></html>", url);
 			Document = doc;
-			view.Text = doc.body.innerText;
+			doc.scrollTo = delegate(mshtml.HTMLElementClass el)
+			{
+				foreach (mshtml.Span s in spans)
+					if (s.el == el)
+					{
+						view.Select(s.start, 0);
+						view.ScrollToCaret();
+						return;
+					}
+			};
 			if (html == null)
 			{
 				object frame = target;
@@ -130,7 +223,9 @@ namespace AxSHDocVw
 				string title = doc.title != "" ? doc.title : url;
 				if (TitleChange != null) TitleChange(this, new DWebBrowserEvents2_TitleChangeEvent(title));
 				Sinks(s => s.TitleChange(title));
+				doc.RunScripts();
 			}
+			Show(doc);
 			if (DownloadComplete != null) DownloadComplete(this, EventArgs.Empty);
 			Sinks(s => s.DownloadComplete());
 			if (html != null)

@@ -1,8 +1,8 @@
 /*
  * STAND-IN for the IEExample wrapper over Internet Explorer's DHTML document: DHTMLDoc gives the
- * document as IHTMLDocument2/3 and its script object, DHTMLElement raises onClick when its element
- * is clicked (mshtml.IHTMLElement.click()). The script object has none of the page's functions, as
- * no page script runs here: invoking one by name throws MissingMethodException.
+ * document as IHTMLDocument2/3 and its script object, DHTMLElement raises onClick when a click on
+ * its element or inside it reaches it. The script object (the page's window) has the functions the
+ * page's script defines as methods; invoking another name throws MissingMethodException.
  */
 using System;
 using mshtml;
@@ -22,7 +22,7 @@ namespace IEExample
 			doc3 = (IHTMLDocument3)doc;
 		}
 
-		/// <summary>Stands for the page's script object (its window).</summary>
+		/// <summary>The page's script object (its window).</summary>
 		public object Script { get { return doc2.parentWindow; } }
 	}
 

@@ -1,16 +1,24 @@
 /*
  * STAND-IN for mshtml, Internet Explorer's document object model interop: a document
  * (IHTMLDocument2/3), element collections, elements and the event object, over a page parsed by
- * HtmlAgilityPack. Elements can be read, changed (setAttribute) and clicked; a click runs the
- * handlers attached through IEExample.DHTMLElement, bubbling to the parents as in IE. No script runs.
+ * HtmlAgilityPack. The page's <script> blocks run in Jint (RunScripts) with window, document and
+ * the element members these pages use; its window is the page's script object, whose type has a
+ * method per function the page defines. Elements can be read, changed and clicked; a click runs
+ * the onclick scripts and the handlers attached through IEExample.DHTMLElement, bubbling to the
+ * parents as in IE, then a javascript: link's script or a submit button's form onsubmit.
  */
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using System.Text.RegularExpressions;
 using Control = System.Windows.Forms.Control;
 using HtmlAgilityPack;
+using Jint;
+using Jint.Native;
+using Jint.Native.Function;
 
 namespace mshtml
 {
@@ -57,25 +65,210 @@ namespace mshtml
 		bool cancelBubble { get; set; }
 	}
 
-	/// <summary>The page's window: focus() focuses the browser control. It has none of the page's script functions.</summary>
+	/// <summary>
+	/// The page's window and script object: focus() focuses the browser control; a page with script
+	/// gets a subclass made at run time (HTMLDocumentClass.RunScripts) with a public method per
+	/// function the page defines, so it can be called by name through Type.InvokeMember, as in IE.
+	/// </summary>
 	public class HTMLWindow2Class : IHTMLWindow2
 	{
-		private Control owner;
-		public HTMLWindow2Class(Control owner) { this.owner = owner; }
+		internal Control owner;
+		internal Engine engine;
 		public void focus() { owner.Focus(); }
+		/// <summary>Called by the made methods: runs the page's function of that name.</summary>
+		protected object Call(string name) { return engine.Invoke(name).ToObject(); }
+
+		private static Dictionary<string, Type> types = new Dictionary<string, Type>();
+		private static ModuleBuilder module;
+
+		/// <summary>A window whose type has these functions as methods (one type per list of names).</summary>
+		internal static HTMLWindow2Class New(List<string> functions)
+		{
+			string key = string.Join(",", functions.ToArray());
+			Type t;
+			lock (types)
+				if (!types.TryGetValue(key, out t))
+				{
+					if (module == null)
+						module = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PageScripts"), AssemblyBuilderAccess.Run).DefineDynamicModule("PageScripts");
+					TypeBuilder tb = module.DefineType("mshtml.PageScript" + types.Count, TypeAttributes.Public, typeof(HTMLWindow2Class));
+					tb.DefineDefaultConstructor(MethodAttributes.Public);
+					MethodInfo call = typeof(HTMLWindow2Class).GetMethod("Call", BindingFlags.NonPublic | BindingFlags.Instance);
+					foreach (string f in functions)
+					{
+						ILGenerator il = tb.DefineMethod(f, MethodAttributes.Public, typeof(object), Type.EmptyTypes).GetILGenerator();
+						il.Emit(OpCodes.Ldarg_0);
+						il.Emit(OpCodes.Ldstr, f);
+						il.Emit(OpCodes.Call, call);
+						il.Emit(OpCodes.Ret);
+					}
+					types[key] = t = tb.CreateType();
+				}
+			return (HTMLWindow2Class)Activator.CreateInstance(t);
+		}
+	}
+
+	/// <summary>Where an element's text lies in the view's text (View).</summary>
+	internal class Span
+	{
+		internal int start, end;
+		internal HTMLElementClass el;
 	}
 
 	public class HTMLDocumentClass : IHTMLDocument2, IHTMLDocument3
 	{
 		private HtmlDocument hd = new HtmlDocument();
 		private Dictionary<HtmlNode, HTMLElementClass> els = new Dictionary<HtmlNode, HTMLElementClass>();
-		private IHTMLWindow2 win;
+		private HTMLWindow2Class win = new HTMLWindow2Class();
+		private Engine engine;
+		/// <summary>Set by the browser: shows an element in its view (scrollIntoView).</summary>
+		internal Action<HTMLElementClass> scrollTo;
 
 		public HTMLDocumentClass(Control owner, string html, string url)
 		{
 			hd.LoadHtml(html);
-			win = new HTMLWindow2Class(owner);
+			win.owner = owner;
 			this.url = url;
+		}
+
+		/// <summary>
+		/// Runs the page's script blocks (not those bound to an event with FOR/EVENT, nor other
+		/// languages) with window (the global object, with event, alert and focus) and document;
+		/// then makes the window the script object of the functions they defined. A script error
+		/// is written to the error output, as IE reports it, and the page goes on.
+		/// </summary>
+		internal void RunScripts()
+		{
+			engine = new Engine();
+			engine.SetValue("document", this);
+			engine.SetValue("event", JsValue.Null);
+			engine.SetValue("alert", new Action<object>(m => System.Windows.Forms.MessageBox.Show(Convert.ToString(m))));
+			engine.SetValue("focus", new Action(win.focus));
+			engine.Execute("var window = this;");
+			HashSet<string> builtIn = new HashSet<string>(Names());
+			foreach (HtmlNode n in hd.DocumentNode.Descendants("script"))
+			{
+				string lang = n.GetAttributeValue("language", n.GetAttributeValue("type", "javascript"));
+				if (n.GetAttributeValue("for", null) != null || lang.IndexOf("javascript", StringComparison.OrdinalIgnoreCase) < 0)
+					continue;
+				try
+				{
+					engine.Execute(n.InnerHtml);
+				}
+				catch (Exception ex) when (ex is Jint.Runtime.JavaScriptException || ex is Jint.Parser.ParserException)
+				{
+					Console.Error.WriteLine("Script error in " + url + ": " + ex.Message);
+				}
+			}
+			List<string> functions = new List<string>();
+			foreach (string name in Names())
+				if (!builtIn.Contains(name) && engine.GetValue(name).Is<FunctionInstance>() && typeof(HTMLWindow2Class).GetMember(name).Length == 0)
+					functions.Add(name);
+			Control owner = win.owner;
+			win = HTMLWindow2Class.New(functions);
+			win.owner = owner;
+			win.engine = engine;
+		}
+
+		private List<string> Names()
+		{
+			List<string> names = new List<string>();
+			foreach (KeyValuePair<string, Jint.Runtime.Descriptors.PropertyDescriptor> p in engine.Global.GetOwnProperties())
+				names.Add(p.Key);
+			return names;
+		}
+
+		/// <summary>Runs a handler's script with this = el and window.event = e (the outer event comes back after).</summary>
+		private void Handler(HTMLElementClass el, string code, HTMLEventObjClass e)
+		{
+			if (engine == null || code == null)
+				return;
+			JsValue old = engine.GetValue("event");
+			engine.SetValue("event", e);
+			try
+			{
+				((FunctionInstance)engine.Function.Construct(new JsValue[] { HtmlEntity.DeEntitize(code) })).Call(JsValue.FromObject(engine, el), new JsValue[0]);
+			}
+			catch (Exception ex) when (ex is Jint.Runtime.JavaScriptException || ex is Jint.Parser.ParserException)
+			{
+				Console.Error.WriteLine("Script error in " + url + ": " + ex.Message);
+			}
+			finally
+			{
+				engine.SetValue("event", old);
+			}
+		}
+
+		/// <summary>
+		/// Raises click, dblclick or change on el: each element's on-attribute script and (click)
+		/// the handlers attached through IEExample, from el up through its parents until one cancels
+		/// bubbling (change does not bubble). Unless a handler set returnValue to false, a click then
+		/// does its default action: the script of a javascript: link around el, or a submit
+		/// button's form onsubmit.
+		/// </summary>
+		internal void Fire(HTMLElementClass el, string type)
+		{
+			HTMLEventObjClass e = new HTMLEventObjClass(el);
+			for (HtmlNode n = el.node; n != null && !e.cancelBubble; n = type == "change" ? null : n.ParentNode)
+			{
+				HTMLElementClass p = El(n);
+				if (p == null)
+					continue;
+				Handler(p, n.GetAttributeValue("on" + type, null), e);
+				if (type == "click" && p.Clicked != null)
+					p.Clicked(e);
+			}
+			if (type != "click" || !e.returnValue)
+				return;
+			bool submit = el.node.Name == "input" && el.node.GetAttributeValue("type", "") == "submit";
+			foreach (HtmlNode n in el.node.AncestorsAndSelf())
+			{
+				string href = n.Name == "a" ? n.GetAttributeValue("href", "") : "";
+				if (href.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
+					Handler(El(n), href.Substring(11), new HTMLEventObjClass(El(n)));
+				if (submit && n.Name == "form")
+					Handler(El(n), n.GetAttributeValue("onsubmit", null), new HTMLEventObjClass(El(n)));
+			}
+		}
+
+		/// <summary>
+		/// The text the browser's view shows: innerText's text with text inputs, selects and
+		/// buttons as [value], images as [alt] (hidden inputs not at all); spans gets where each
+		/// element's text lies, outer elements first.
+		/// </summary>
+		internal string View(List<Span> spans)
+		{
+			StringBuilder sb = new StringBuilder();
+			View(hd.DocumentNode, sb, spans);
+			return sb.ToString();
+		}
+
+		private void View(HtmlNode n, StringBuilder sb, List<Span> spans)
+		{
+			if (n.NodeType == HtmlNodeType.Text)
+				foreach (char c in HtmlEntity.DeEntitize(((HtmlTextNode)n).Text))
+					if (!char.IsWhiteSpace(c))
+						sb.Append(c);
+					else if (sb.Length > 0 && sb[sb.Length - 1] != ' ' && sb[sb.Length - 1] != '\n')
+						sb.Append(' ');
+			if (n.NodeType == HtmlNodeType.Comment || n.Name == "script" || n.Name == "style" || n.Name == "title")
+				return;
+			HTMLElementClass el = El(n);
+			Span s = new Span { start = sb.Length, el = el };
+			if (el != null)
+				spans.Add(s);
+			if (n.Name == "select" || n.Name == "textarea" || n.Name == "input" && n.GetAttributeValue("type", "") != "hidden")
+				sb.Append("[" + (n.Name == "select" ? HTMLElementClass.Shown(n) == null ? "" : HtmlEntity.DeEntitize(HTMLElementClass.Shown(n).InnerText).Trim() + " v" : el.value.PadRight(n.Name == "input" && n.GetAttributeValue("type", "text") != "text" ? 0 : 8)) + "]");
+			else if (n.Name == "img" && n.GetAttributeValue("alt", null) != null)
+				sb.Append("[" + HtmlEntity.DeEntitize(n.GetAttributeValue("alt", "")) + "]");
+			else
+				foreach (HtmlNode c in n.ChildNodes)
+					View(c, sb, spans);
+			s.end = sb.Length;
+			if (HTMLElementClass.Blocks.Contains(n.Name) && sb.Length > 0 && sb[sb.Length - 1] != '\n')
+				sb.Append("\r\n");
+			else if (HTMLElementClass.Cells.Contains(n.Name) && sb.Length > 0 && sb[sb.Length - 1] != ' ' && sb[sb.Length - 1] != '\n')
+				sb.Append(' ');
 		}
 
 		/// <summary>One wrapper per node, so handlers attached to it are found again by click().</summary>
@@ -104,6 +297,8 @@ namespace mshtml
 		}
 
 		public IHTMLWindow2 parentWindow { get { return win; } }
+		/// <summary>As in IE, a named element (such as a form) is a property of the document.</summary>
+		public object this[string name] { get { return getElementsByName(name).item(0); } }
 		public string title
 		{
 			get
@@ -151,20 +346,28 @@ namespace mshtml
 
 	public class HTMLEventObjClass : IHTMLEventObj
 	{
-		public HTMLEventObjClass(IHTMLElement src) { srcElement = src; }
+		public HTMLEventObjClass(IHTMLElement src) { srcElement = src; returnValue = true; }
 		public IHTMLElement srcElement { get; private set; }
 		public bool cancelBubble { get; set; }
+		/// <summary>Set to false by a handler to cancel the default action.</summary>
+		public bool returnValue { get; set; }
+	}
+
+	/// <summary>An element's style: the colour the page's script sets and reads back.</summary>
+	public class HTMLStyleClass
+	{
+		public string backgroundColor { get; set; }
 	}
 
 	public class HTMLElementClass : IHTMLElement
 	{
 		private static readonly Regex Blank = new Regex(@"[ \t\r]+");
-		private static readonly HashSet<string> Blocks = new HashSet<string> { "p", "div", "br", "tr", "table", "li", "h1", "h2", "h3", "h4", "h5", "h6", "form", "title" };
-		private static readonly HashSet<string> Cells = new HashSet<string> { "td", "th", "option" };
+		internal static readonly HashSet<string> Blocks = new HashSet<string> { "p", "div", "br", "tr", "table", "li", "h1", "h2", "h3", "h4", "h5", "h6", "form", "title" };
+		internal static readonly HashSet<string> Cells = new HashSet<string> { "td", "th", "option" };
 		private HTMLDocumentClass doc;
 		internal HtmlNode node;
 		/// <summary>Handlers attached through IEExample.DHTMLElement.</summary>
-		internal event Action<IHTMLEventObj> Clicked;
+		internal Action<IHTMLEventObj> Clicked;
 
 		internal HTMLElementClass(HTMLDocumentClass doc, HtmlNode node) { this.doc = doc; this.node = node; }
 
@@ -173,6 +376,52 @@ namespace mshtml
 		public string className { get { return node.GetAttributeValue("class", ""); } }
 		public string innerHTML { get { return node.InnerHtml; } }
 		public IHTMLElement parentElement { get { return doc.El(node.ParentNode); } }
+		public HTMLStyleClass style { get; } = new HTMLStyleClass();
+		/// <summary>The form value (getAttribute/setAttribute "value").</summary>
+		public string value { get { return (string)getAttribute("value"); } set { setAttribute("value", value); } }
+		/// <summary>The neighbouring element, as IE gives a table row's neighbour row.</summary>
+		public IHTMLElement previousSibling { get { return Sibling(-1); } }
+		public IHTMLElement nextSibling { get { return Sibling(1); } }
+		/// <summary>As in IE, a form's named field is a property of the form.</summary>
+		public object this[string name]
+		{
+			get
+			{
+				foreach (HtmlNode n in node.Descendants())
+					if (HTMLDocumentClass.Named(n, name))
+						return doc.El(n);
+				return null;
+			}
+		}
+
+		private IHTMLElement Sibling(int step)
+		{
+			HtmlNodeCollection all = node.ParentNode.ChildNodes;
+			for (int i = all.IndexOf(node) + step; i >= 0 && i < all.Count; i += step)
+				if (all[i].NodeType == HtmlNodeType.Element)
+					return doc.El(all[i]);
+			return null;
+		}
+
+		/// <summary>A table's i-th row (rows of tables inside it not counted).</summary>
+		public IHTMLElement rows(int i)
+		{
+			foreach (HtmlNode n in node.Descendants("tr"))
+			{
+				HtmlNode table = n.ParentNode;
+				while (table != null && table.Name != "table")
+					table = table.ParentNode;
+				if (table == node && i-- == 0)
+					return doc.El(n);
+			}
+			return null;
+		}
+
+		public void scrollIntoView(object alignToTop)
+		{
+			if (doc.scrollTo != null)
+				doc.scrollTo(this);
+		}
 
 		/// <summary>Text without scripts and styles, entities decoded, blanks collapsed, a line per block.</summary>
 		public string innerText
@@ -203,7 +452,7 @@ namespace mshtml
 		}
 
 		/// <summary>A select's selected option, else its first.</summary>
-		private static HtmlNode Shown(HtmlNode select)
+		internal static HtmlNode Shown(HtmlNode select)
 		{
 			return select.SelectSingleNode(".//option[@selected]") ?? select.SelectSingleNode(".//option");
 		}
@@ -248,16 +497,10 @@ namespace mshtml
 				node.SetAttributeValue(strAttributeName, HtmlEntity.Entitize(v, true, true));
 		}
 
-		/// <summary>Runs the click handlers of this element, then of its parents until one cancels bubbling.</summary>
+		/// <summary>Raises a click on this element, as a click of its user does (HTMLDocumentClass.Fire).</summary>
 		public void click()
 		{
-			HTMLEventObjClass e = new HTMLEventObjClass(this);
-			for (HtmlNode n = node; n != null && !e.cancelBubble; n = n.ParentNode)
-			{
-				HTMLElementClass el = doc.El(n);
-				if (el != null && el.Clicked != null)
-					el.Clicked(e);
-			}
+			doc.Fire(this, "click");
 		}
 	}
 }
