@@ -149,15 +149,15 @@ namespace EvtaToTests
 					.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X + 2, p.Y + 2, 0) });
 		}
 
-		/// <summary>Answers the stand-in's prompt, once it shows, with this text or option.</summary>
-		static void Answer(string value)
+		/// <summary>Runs act, answering the dialog it shows (the stand-in's prompt unless told) with this text or option.</summary>
+		static void Answer(string value, Action act, Predicate<Form> which = null)
 		{
 			Timer t = new Timer();
 			t.Interval = 50;
 			t.Tick += delegate
 			{
 				foreach (Form f in Application.OpenForms)
-					if (f.Name == "IEStubPrompt")
+					if (which == null ? f.Name == "IEStubPrompt" : which(f))
 					{
 						t.Stop();
 						ComboBox c = Find<ComboBox>(f);
@@ -170,6 +170,14 @@ namespace EvtaToTests
 					}
 			};
 			t.Start();
+			try
+			{
+				act();
+			}
+			finally
+			{
+				t.Dispose();
+			}
 		}
 
 		static AxSHDocVw.AxWebBrowser Details(JobsView jv)
@@ -265,8 +273,7 @@ namespace EvtaToTests
 			Job("Job in folder", f, "Alpha", "Reston, VA");
 			Job("Second job", f, "Bravo", "Austin, TX");
 			JobsView jv = Open(f);
-			Answer("Reston");
-			UserClick(jv.axWBJobList, "[Location v]", "[", false);
+			Answer("Reston", () => UserClick(jv.axWBJobList, "[Location v]", "[", false));
 			Reloaded(jv, () => UserClick(jv.axWBJobList, "", "[Search]", false));
 			string page = PageText(jv.axWBJobList);
 			StringAssert.Contains("Alpha", page);
@@ -281,8 +288,7 @@ namespace EvtaToTests
 			for (int i = 1; i <= 12; i++)
 				Job("Job in folder " + i, f);
 			JobsView jv = Open(f);
-			Answer("10");
-			Reloaded(jv, () => UserClick(jv.axWBJobList, "Page size:", "[", false));
+			Reloaded(jv, () => Answer("10", () => UserClick(jv.axWBJobList, "Page size:", "[", false)));
 			StringAssert.Contains("Total:12", PageText(jv.axWBJobList));
 			Assert.AreEqual(10, jv.ViewParam.PageSize);
 			Reloaded(jv, () => UserClick(jv.axWBJobList, "", "2 Next", false));
@@ -307,24 +313,7 @@ namespace EvtaToTests
 			Assert.AreEqual(6, icons.Images.Count);
 
 			// New Folder: the name dialog is filled in and confirmed while it is shown
-			Timer t = new Timer();
-			t.Interval = 100;
-			t.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms)
-				{
-					if (f is InputDialog)
-					{
-						t.Stop();
-						Find<TextBox>(f).Text = "My Folder";
-						((Button)f.AcceptButton).PerformClick();
-						return;
-					}
-				}
-			};
-			t.Start();
-			grid.ContextMenu.MenuItems[7].PerformClick();
-			t.Dispose();
+			Answer("My Folder", () => grid.ContextMenu.MenuItems[7].PerformClick(), f => f is InputDialog);
 			dv = (System.Data.DataView)grid.DataSource;
 			Assert.AreEqual(1, dv.Table.Select("Name = 'My Folder'").Length);
 			dlg.Close();

@@ -71,6 +71,18 @@ namespace AxSHDocVw
 			view.Text = doc.View(spans);
 		}
 
+		/// <summary>Puts the view's caret on an element's text (its scrollIntoView).</summary>
+		private void ScrollTo(mshtml.HTMLElementClass el)
+		{
+			foreach (mshtml.Span s in spans)
+				if (s.el == el)
+				{
+					view.Select(s.start, 0);
+					view.ScrollToCaret();
+					return;
+				}
+		}
+
 		/// <summary>
 		/// The user's click or double-click at p: raised on the innermost element there; a click on a
 		/// text input or select then asks for its new value and, when it changed, raises onchange.
@@ -119,7 +131,7 @@ namespace AxSHDocVw
 					foreach (HtmlAgilityPack.HtmlNode o in el.node.Descendants("option"))
 					{
 						c.Items.Add(HtmlAgilityPack.HtmlEntity.DeEntitize(o.InnerText).Trim());
-						values.Add(HtmlAgilityPack.HtmlEntity.DeEntitize(o.GetAttributeValue("value", o.InnerText)));
+						values.Add(mshtml.HTMLElementClass.OptionValue(o));
 					}
 					c.SelectedIndex = values.IndexOf(el.value);
 					input = c;
@@ -199,16 +211,7 @@ namespace AxSHDocVw
 			}
 			mshtml.HTMLDocumentClass doc = new mshtml.HTMLDocumentClass(this, html ?? "<html><head><title>Navigation Canceled</title></head><body>The page cannot be displayed: " + url + "</body></html>", url);
 			Document = doc;
-			doc.scrollTo = delegate(mshtml.HTMLElementClass el)
-			{
-				foreach (mshtml.Span s in spans)
-					if (s.el == el)
-					{
-						view.Select(s.start, 0);
-						view.ScrollToCaret();
-						return;
-					}
-			};
+			doc.scrollTo = ScrollTo;
 			if (html == null)
 			{
 				object frame = target;

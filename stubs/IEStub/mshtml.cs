@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Text;
-using System.Text.RegularExpressions;
 using Control = System.Windows.Forms.Control;
 using HtmlAgilityPack;
 using Jint;
@@ -232,38 +231,53 @@ namespace mshtml
 		}
 
 		/// <summary>
-		/// The text the browser's view shows: innerText's text with text inputs, selects and
-		/// buttons as [value], images as [alt] (hidden inputs not at all); spans gets where each
-		/// element's text lies, outer elements first.
+		/// The text the browser's view shows (Text with spans); spans gets where each element's text
+		/// lies, outer elements first.
 		/// </summary>
 		internal string View(List<Span> spans)
 		{
 			StringBuilder sb = new StringBuilder();
-			View(hd.DocumentNode, sb, spans);
+			Text(hd.DocumentNode, sb, spans);
 			return sb.ToString();
 		}
 
-		private void View(HtmlNode n, StringBuilder sb, List<Span> spans)
+		/// <summary>
+		/// Appends n's text: scripts, styles and comments left out, entities decoded, blanks
+		/// collapsed, a line per block (a block's line may keep one trailing blank). A select gives
+		/// its shown option's text; for the view (spans set) the title is left out, text inputs,
+		/// selects and buttons show as [value] (hidden inputs not at all), images as [alt], and each
+		/// element's span is recorded.
+		/// </summary>
+		internal void Text(HtmlNode n, StringBuilder sb, List<Span> spans)
 		{
 			if (n.NodeType == HtmlNodeType.Text)
 				foreach (char c in HtmlEntity.DeEntitize(((HtmlTextNode)n).Text))
-					if (!char.IsWhiteSpace(c))
+					if (" \t\r\n\u00a0".IndexOf(c) < 0)
 						sb.Append(c);
 					else if (sb.Length > 0 && sb[sb.Length - 1] != ' ' && sb[sb.Length - 1] != '\n')
 						sb.Append(' ');
-			if (n.NodeType == HtmlNodeType.Comment || n.Name == "script" || n.Name == "style" || n.Name == "title")
+			if (n.NodeType == HtmlNodeType.Comment || n.Name == "script" || n.Name == "style" || spans != null && n.Name == "title")
 				return;
-			HTMLElementClass el = El(n);
-			Span s = new Span { start = sb.Length, el = el };
-			if (el != null)
+			Span s = new Span { start = sb.Length, el = El(n) };
+			if (spans != null && s.el != null)
 				spans.Add(s);
-			if (n.Name == "select" || n.Name == "textarea" || n.Name == "input" && n.GetAttributeValue("type", "") != "hidden")
-				sb.Append("[" + (n.Name == "select" ? HTMLElementClass.Shown(n) == null ? "" : HtmlEntity.DeEntitize(HTMLElementClass.Shown(n).InnerText).Trim() + " v" : el.value.PadRight(n.Name == "input" && n.GetAttributeValue("type", "text") != "text" ? 0 : 8)) + "]");
-			else if (n.Name == "img" && n.GetAttributeValue("alt", null) != null)
+			HtmlNode shown = n.Name == "select" ? HTMLElementClass.Shown(n) : null;
+			if (spans != null && (n.Name == "select" || n.Name == "textarea" || n.Name == "input" && n.GetAttributeValue("type", "") != "hidden"))
+			{
+				string v = n.Name != "select" ? s.el.value.PadRight(n.Name == "input" && n.GetAttributeValue("type", "text") != "text" ? 0 : 8)
+					: shown == null ? "" : HtmlEntity.DeEntitize(shown.InnerText).Trim() + " v";
+				sb.Append("[" + v + "]");
+			}
+			else if (spans != null && n.Name == "img" && n.GetAttributeValue("alt", null) != null)
 				sb.Append("[" + HtmlEntity.DeEntitize(n.GetAttributeValue("alt", "")) + "]");
+			else if (n.Name == "select")
+			{
+				if (shown != null)
+					Text(shown, sb, null);
+			}
 			else
 				foreach (HtmlNode c in n.ChildNodes)
-					View(c, sb, spans);
+					Text(c, sb, spans);
 			s.end = sb.Length;
 			if (HTMLElementClass.Blocks.Contains(n.Name) && sb.Length > 0 && sb[sb.Length - 1] != '\n')
 				sb.Append("\r\n");
@@ -361,7 +375,6 @@ namespace mshtml
 
 	public class HTMLElementClass : IHTMLElement
 	{
-		private static readonly Regex Blank = new Regex(@"[ \t\r]+");
 		internal static readonly HashSet<string> Blocks = new HashSet<string> { "p", "div", "br", "tr", "table", "li", "h1", "h2", "h3", "h4", "h5", "h6", "form", "title" };
 		internal static readonly HashSet<string> Cells = new HashSet<string> { "td", "th", "option" };
 		private HTMLDocumentClass doc;
@@ -429,26 +442,15 @@ namespace mshtml
 			get
 			{
 				StringBuilder sb = new StringBuilder();
-				Text(node, sb);
-				string s = Blank.Replace(sb.ToString(), " ");
-				return Regex.Replace(s, @" *\n[ \n]*", "\r\n").Trim();
+				doc.Text(node, sb, null);
+				return sb.ToString().Replace(" \r\n", "\r\n").Trim();
 			}
 		}
 
-		private static void Text(HtmlNode n, StringBuilder sb)
+		/// <summary>An option's value: its value attribute, else its text; entities decoded.</summary>
+		internal static string OptionValue(HtmlNode option)
 		{
-			if (n.NodeType == HtmlNodeType.Text)
-				sb.Append(HtmlEntity.DeEntitize(((HtmlTextNode)n).Text).Replace('\n', ' ').Replace('\u00a0', ' '));
-			if (n.NodeType == HtmlNodeType.Comment || n.Name == "script" || n.Name == "style")
-				return;
-			if (n.Name == "select")
-				n = Shown(n) ?? n.OwnerDocument.CreateTextNode("");
-			foreach (HtmlNode c in n.ChildNodes)
-				Text(c, sb);
-			if (Blocks.Contains(n.Name))
-				sb.Append('\n');
-			else if (Cells.Contains(n.Name))
-				sb.Append(' ');
+			return HtmlEntity.DeEntitize(option.GetAttributeValue("value", option.InnerText));
 		}
 
 		/// <summary>A select's selected option, else its first.</summary>
@@ -473,7 +475,7 @@ namespace mshtml
 			if (node.Name == "select")
 			{
 				HtmlNode opt = Shown(node);
-				return opt == null ? "" : HtmlEntity.DeEntitize(opt.GetAttributeValue("value", opt.InnerText));
+				return opt == null ? "" : OptionValue(opt);
 			}
 			return HtmlEntity.DeEntitize(node.GetAttributeValue("value", ""));
 		}
