@@ -233,17 +233,26 @@ namespace EvtaToTests
 			StringAssert.Contains("Job Title: Second job", PageText(Details(jv)));
 		}
 
+		static MenuItem KeyItem(JobsView jv, Shortcut key)
+		{
+			foreach (MenuItem mi in jv.ContextMenu.MenuItems)
+				if (mi.Shortcut == key)
+					return mi;
+			return null;
+		}
+
 		[Test]
 		public void NextAndPreviousJobKeys_MoveThroughTheRows()
 		{
+			// pressed before the first page has loaded: nothing happens
+			m.Show();
+			m.StartJobsView(1);
+			KeyItem((JobsView)m.MdiChildren[0], Shortcut.F3).PerformClick();
+			((Form)m.MdiChildren[0]).Close();
+
 			string[] rows;
 			JobsView jv = TwoJobs(out rows);
-			MenuItem next = null, prev = null;
-			foreach (MenuItem mi in jv.ContextMenu.MenuItems)
-			{
-				if (mi.Shortcut == Shortcut.F3) next = mi;
-				if (mi.Shortcut == Shortcut.F2) prev = mi;
-			}
+			MenuItem next = KeyItem(jv, Shortcut.F3), prev = KeyItem(jv, Shortcut.F2);
 			foreach (string[] step in new string[][] { new string[] { "F3", rows[0] }, new string[] { "F3", rows[1] }, new string[] { "F2", rows[0] } })
 			{
 				(step[0] == "F3" ? next : prev).PerformClick();
@@ -316,6 +325,22 @@ namespace EvtaToTests
 			Answer("My Folder", () => grid.ContextMenu.MenuItems[7].PerformClick(), f => f is InputDialog);
 			dv = (System.Data.DataView)grid.DataSource;
 			Assert.AreEqual(1, dv.Table.Select("Name = 'My Folder'").Length);
+
+			// Edit (rename) acts on the current row, moved to by keys after a click on a column head
+			Answer("Second", () => grid.ContextMenu.MenuItems[7].PerformClick(), f => f is InputDialog);
+			Point head = Point.Empty;
+			for (int y = 0; y < grid.Height && head.IsEmpty; y++)
+				if (grid.HitTest(30, y).Type == DataGrid.HitTestType.ColumnHeader)
+					head = new Point(30, y);
+			Cursor.Position = grid.PointToScreen(head);
+			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, head.X, head.Y, 0) });
+			dv = (System.Data.DataView)grid.DataSource;
+			for (int i = 0; i < dv.Count; i++)
+				if ((string)dv[i]["Name"] == "My Folder")
+					grid.CurrentRowIndex = i;
+			Answer("Renamed", () => grid.ContextMenu.MenuItems[1].PerformClick(), f => f is InputDialog);
+			dv = (System.Data.DataView)grid.DataSource;
+			Assert.AreEqual(new object[] { "Renamed", "Second" }, new object[] { dv.Table.Select("ID = 100")[0]["Name"], dv.Table.Select("ID = 101")[0]["Name"] });
 			dlg.Close();
 		}
 

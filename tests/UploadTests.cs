@@ -104,7 +104,12 @@ public class UploadTests
 	{
 		using (ConfigView v = View("Monster", "FlipDog"))
 		{
+			// the run's pool thread leaves the status and the buttons to the view's thread
+			bool offThread = false;
+			Ctl<Label>(v, "lblStatusBar").TextChanged += delegate { offThread |= v.InvokeRequired; };
+			Ctl<Button>(v, "btnStartUpload").EnabledChanged += delegate { offThread |= v.InvokeRequired; };
 			Assert.IsTrue(Run(v, null));
+			Assert.IsFalse(offThread);
 			Assert.AreEqual(VaNetJobs, Jobs("Monster"));
 			Assert.AreEqual(VaNetJobs, Jobs("FlipDog"));
 			StringAssert.StartsWith("End: FlipDog total:10 ", Ctl<Label>(v, "lblStatusBar").Text);
@@ -136,23 +141,30 @@ public class UploadTests
 		h["jtitle"] = "Old";
 		h["jurl"] = baseUrl + "old";
 		db.JobSave(h);
+		h["jurl"] = baseUrl + "saved";
+		h["saved"] = true;
+		db.JobSave(h);
 		using (ConfigView v = View("Monster"))
 		{
 			Ctl<CheckBox>(v, "chbxDeleteEvtaTo").Checked = true;
 			Assert.IsTrue(Run(v, null));
 		}
-		Assert.AreEqual(5L, db.ExecScalar("SELECT count(*) FROM data"));
+		// Include Saved is unchecked: the saved job stays
+		Assert.AreEqual(6L, db.ExecScalar("SELECT count(*) FROM data"));
+		Assert.AreEqual(1L, db.ExecScalar("SELECT count(*) FROM data WHERE jurl=@p0", baseUrl + "saved"));
 		Assert.AreEqual(VaNetJobs, Jobs("Monster"));
 	}
 
 	/// <summary>The script only ends when a page fails to load: Stop must make navigate fail
-	/// and the player close its window at once (not through the view's Close after 10 s).</summary>
+	/// and the player close its window when the script ends, 3 s later (not through the view's
+	/// Close after 10 s); until the run has ended, Start stays off.</summary>
 	[Test]
 	public void Stop_EndsAScriptWaitingForPages()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "upl" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path.Combine(dir, "files", "scripts"));
-		File.WriteAllText(Path.Combine(dir, "files", "scripts", "Zz2.js"), "while (pl.navigate(pl.baseUrl + 'Zz2/search?kw=x')) {}");
+		File.WriteAllText(Path.Combine(dir, "files", "scripts", "Zz2.js"), "while (pl.navigate(pl.baseUrl + 'Zz2/search?kw=x')) {}"
+			+ " var t = Date.now(); while (Date.now() - t < 3000) {}");
 		Directory.SetCurrentDirectory(dir);
 		try
 		{
@@ -164,8 +176,10 @@ public class UploadTests
 					System.Threading.Thread.Sleep(1500);
 					w.Start();
 					Ctl<Button>(v, "btnStopUpload").PerformClick();
+					Assert.IsFalse(Ctl<Button>(v, "btnStartUpload").Enabled);
 				}));
 				Assert.Less(w.ElapsedMilliseconds, 8000);
+				Assert.IsTrue(Ctl<Button>(v, "btnStartUpload").Enabled);
 			}
 		}
 		finally

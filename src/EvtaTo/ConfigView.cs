@@ -711,11 +711,15 @@ bool StopUpload = false;
 		/// </summary>
 		private void chbxShowIE_CheckedChanged(object sender, System.EventArgs e)
 		{
-			if (CurrentPlayer != null)
+			// Kept in JobsParams too, where the upload loop reads it for its next source.
+			JobsParams.IEVisible = chbxShowIE.Checked;
+			// A local copy, as the upload loop may clear CurrentPlayer at any moment.
+			IXHT.WebBrowsHostPl player = CurrentPlayer;
+			if (player != null)
 			{
-				if (!CurrentPlayer.IsClosed())
+				if (!player.IsClosed())
 				{
-					CurrentPlayer.Show(!CurrentPlayer.JobsParams.IEVisible);
+					player.Show(!player.JobsParams.IEVisible);
 				}
 			}
 		}
@@ -725,8 +729,16 @@ bool StopUpload = false;
 			txtMaxJobsNumber.Enabled = chbxUpLoadMax.Checked;
 		}
 
+		/// <summary>
+		/// Callable from the upload's pool thread: the text is then queued to the view's thread.
+		/// </summary>
 		public void StatusText(string str)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new Action<string>(StatusText), str);
+				return;
+			}
 			lblStatusBar.Text=str;
 		}
 
@@ -741,35 +753,40 @@ bool StopUpload = false;
 		}
 
 		/// <summary>
-		/// Runs before any source plays. It executes a delete with no WHERE clause on the data
-		/// table through the player's static DBExec.
+		/// Runs before any source plays. It deletes the data table's rows through the player's
+		/// static DBExec: all of them with Include Saved, else those not saved.
 		/// </summary>
 		void CheckDelateAllOldJobs()
 		{
-			if (!chbxDeleteEvtaTo.Checked)
+			if (!JobsParams.DeleteOldJobs)
 				return;
 
 			string sqlSaved= "delete from data";
+			if (!JobsParams.DeleteInclSaved)
+				sqlSaved += " where ifnull(saved, 0) = 0";
 
 			IXHT.WebBrowsHostPl.DBExec(sqlSaved);
 		}
 
 		/// <summary>
 		/// Sets both stop flags, then blocks the UI thread for one second before forcing a
-		/// collection and waiting for finalizers of unreachable objects.
+		/// collection and waiting for finalizers of unreachable objects. Start stays off while the
+		/// run's loop is still ending (the loop turns it on), so no new run starts beside it.
 		/// </summary>
 		private void btnStopUpload_Click(object sender, System.EventArgs e)
 		{
 			StopUpload = true;
-			if (CurrentPlayer != null) 
+			// A local copy, as the upload loop may clear CurrentPlayer at any moment.
+			IXHT.WebBrowsHostPl player = CurrentPlayer;
+			if (player != null) 
 			{
-				 CurrentPlayer.PlayEnd = true;
+				 player.PlayEnd = true;
 			}
 			System.Threading.Thread.Sleep(1000);
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
 			this.btnStopUpload.Enabled=false;
-			this.btnStartUpload.Enabled = true;
+			this.btnStartUpload.Enabled = !UploadRun;
 			StatusText("Stop:");
 			this.pictureBox1.Visible = false;
 		}
@@ -794,13 +811,17 @@ bool StopUpload = false;
 			
 		}
 
+		/// <summary>
+		/// Runs on a pool thread, so it reads the controls' values from JobsParams, where SaveData
+		/// put them when the upload started, and writes the controls through the view's thread.
+		/// </summary>
 		private void UpLoadStartCallBack(object obj)
 		{
 			// The first checked state, or an empty string if none is checked.
-			string locState = (chbxListJobLocation.CheckedItems.Count != 0)?(string)chbxListJobLocation.CheckedItems[0]:"";
-			string locCity  = txtCity.Text;
-			string keyword = txtKeyword.Text;
-			CheckedListBox.CheckedItemCollection chkedLst = chbxListJobSource.CheckedItems;
+			string locState = JobsParams.LocationState;
+			string locCity  = JobsParams.LocationCity;
+			string keyword = JobsParams.KeyWord;
+			string[] chkedLst = JobsParams.JobSources;
 			// The static total counts across all sources in this run; each player's current count
 			// is shown beside it.
 			IXHT.WebBrowsHostPl.UploadedJobsTotal = 0;
@@ -808,7 +829,7 @@ bool StopUpload = false;
 			CheckDelateAllOldJobs();
 
 
-			for (int i = 0; i < chkedLst.Count; i++)
+			for (int i = 0; i < chkedLst.Length; i++)
 			{
 				if (StopUpload)
 				{
@@ -830,19 +851,13 @@ bool StopUpload = false;
 				CurrentPlayer.JobKeyWord = keyword;
 				CurrentPlayer.JobWebSite = srcName;
 
-				CurrentPlayer.Show(chbxShowIE.Checked);
+				CurrentPlayer.Show(JobsParams.IEVisible);
 	
-				if (chbxUpLoadMax.Checked)
+				if (JobsParams.UploadMax)
 				{
-					try
-					{
-						// If the text is not a number, for example "abc", the exception is
-						// swallowed and UploadedJobsMax is left unchanged.
-						CurrentPlayer.JobsParams.UploadedJobsMax = Convert.ToInt32(txtMaxJobsNumber.Text);
-					}
-					catch(Exception )
-					{
-					}
+					// SaveData read the number from the max field; text that is not a number, for
+					// example "abc", gave 0, which sets no limit.
+					CurrentPlayer.JobsParams.UploadedJobsMax = JobsParams.UploadedJobsMax;
 				}
 				StatusText("Start: " + srcName);
 				CurrentPlayer.Play(fileContent);
@@ -879,10 +894,13 @@ bool StopUpload = false;
 				GC.WaitForPendingFinalizers();
 			}
 			// Restores the buttons whether the loop ran through every source or was broken by
-			// StopUpload.
-			this.btnStopUpload.Enabled=false;
-			this.btnStartUpload.Enabled = true;
-			this.pictureBox1.Visible = false;
+			// StopUpload; queued to the view's thread.
+			BeginInvoke(new MethodInvoker(delegate
+			{
+				this.btnStopUpload.Enabled=false;
+				this.btnStartUpload.Enabled = true;
+				this.pictureBox1.Visible = false;
+			}));
 
 			if (JobsParams.SaveToSubset)
 			{

@@ -664,12 +664,16 @@ function sbm(action, par1){
                 add_td(buf, dr, "contemail", "Contact E-Mail:", ref cnt);
                 add_td(buf, dr, "contemail2", "Contact E-Mail2:", ref cnt);
                 // Again cnt++ reserves a band step for the Website row that follows.
-                add_td(buf, dr, "refcode", "Ref Code:", ref cnt); cnt++;
+                cnt++;
                 sCSSstyle = cnt % 2 == 0 ? "ISt" : "AltISt";
                 // The link opens in the window named webjob. Both its URL and its text are
-                // HTML-encoded.
+                // HTML-encoded; a URL that is not an http or https address becomes about:blank,
+                // since another scheme (javascript:) would run in the page.
+                string jurl = db.dbv(dr["jurl"]);
+                if (!jurl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !jurl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                    jurl = "about:blank";
                 buf.add(new String[] { "<tr class='" + sCSSstyle+ "'><td>Website:</td><td nowrap>"+
-                    "<a target=webjob class='JobLink' href='"+HttpUtility.HtmlEncode(db.dbv(dr["jurl"]))+"'>"+HttpUtility.HtmlEncode(db.dbv(dr["website"]))+"</a>" +
+                    "<a target=webjob class='JobLink' href='"+HttpUtility.HtmlEncode(jurl)+"'>"+HttpUtility.HtmlEncode(db.dbv(dr["website"]))+"</a>" +
                     "</td></tr>\n" });
                 // Band step for the Date Found row.
                 cnt++;

@@ -541,7 +541,7 @@ namespace EvtaTo
             // flags goes last.
             object header = data.Length > 4 ? (object)data[4] : (object)0;
             WebBrowser.Navigate(url, ref header, ref target, ref post, ref flags);
-            // The list browser's DocumentComplete puts the cursor back to default.
+            // The browser's DocumentComplete puts the cursor back to default.
             this.Cursor = Cursors.WaitCursor;
         }
 
@@ -586,6 +586,7 @@ namespace EvtaTo
 
         private void axWBDeatil_DocumentComplete(object sender, AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEvent e)
         {
+            this.Cursor = Cursors.Default;
         }
 
 
@@ -786,10 +787,13 @@ namespace EvtaTo
 
         /// <summary>
         /// Late-bound call through the document's script object by name, so it needs a completed
-        /// list document whose script defines func_name.
+        /// list document whose script defines func_name; before the first list page has loaded it
+        /// does nothing.
         /// </summary>
         private void CallJS(string func_name)
         {
+            if (this.Ddoc == null)
+                return;
             object script_ = this.Ddoc.Script;
             script_.GetType().InvokeMember(func_name, BindingFlags.InvokeMethod, null, script_, null);
         }

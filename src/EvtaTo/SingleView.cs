@@ -14,6 +14,7 @@ using System.Windows.Forms;
 using System.Resources;
 using System.Data;
 using System.IO;
+using System.Web;
 using IXUTIL;
 
 namespace EvtaTo
@@ -312,8 +313,8 @@ namespace EvtaTo
 
 			HTDB db = new HTDB();
 			JobsViewParams o = new JobsViewParams();
-			// Reads all stored postings through HTDB; each field passes through db.dbv before it
-			// is written into a cell.
+			// Reads all stored postings through HTDB; each field passes through db.dbv and is
+			// HTML-encoded before it is written into a cell.
 			IDataReader rdr = db.GetAllDATA(ref o);
 
 			buf.add(
@@ -337,27 +338,29 @@ namespace EvtaTo
 
 			
 				buf.add("<td nowrap>"
-					, db.dbv(rdr["jtitle"])
+					, HttpUtility.HtmlEncode(db.dbv(rdr["jtitle"]))
 					,"</td>\n");
 
 				buf.add("<td nowrap>"
-					, db.dbv(rdr["company"])
+					, HttpUtility.HtmlEncode(db.dbv(rdr["company"]))
 					,"</td>\n");
 
 				buf.add("<td nowrap>"
-					, db.dbv(rdr["location"])
+					, HttpUtility.HtmlEncode(db.dbv(rdr["location"]))
 					,"</td>\n");
 
 				buf.add("<td nowrap>"
-					, db.dbv(rdr["postid"])
+					, HttpUtility.HtmlEncode(db.dbv(rdr["postid"]))
 					,"</td>\n");
 
 				buf.add("<td nowrap>"
-					, db.dbv(rdr["website"])
+					, HttpUtility.HtmlEncode(db.dbv(rdr["website"]))
 					,"</td> \n</tr>");
 
 
 			}
+			// Closes the connection and with it the reader.
+			db.CloseConnection();
 			buf.add("</table>");
 			LoadFooter(buf);
 		}

@@ -471,8 +471,9 @@ namespace EvtaTo
 
 
 		/// <summary>
-		/// The hit-test row is used only as a range guard. The ID and name are read from the
-		/// binding manager's current row, with the name trimmed.
+		/// The hit-test row only guards against a point past the last row; a header or empty area
+		/// (row -1) still acts on the current row. The ID and name are read from the binding
+		/// manager's current row, with the name trimmed.
 		/// </summary>
 		private	void LoadSelID()
 
@@ -480,7 +481,7 @@ namespace EvtaTo
 			Point	pt =	dataGrid1.PointToClient(rightMouseDownPoint);
 			int		row = dataGrid1.HitTest(pt).Row;
 			DataView	dv =	(DataView)dataGrid1.DataSource;
-			if (row < 0 || row > dv.Table.Rows.Count) 
+			if (row > dv.Table.Rows.Count) 
 				return;
 
 			BindingManagerBase bm =	this.BindingContext[dataGrid1.DataSource,dataGrid1.DataMember];

@@ -64,9 +64,14 @@ using SHDocVw;
 
             ConfigLoad();
 			form1Position = WindParams.ConfigWinLoad();
-            // With no saved file, ConfigWinLoad returns defaults, so this assigns an empty
-            // rectangle and leaves placement to Windows Forms.
-            MDICont.Bounds = form1Position.FormBounds;
+            // With no saved file, ConfigWinLoad returns defaults, an empty rectangle, which is not
+            // assigned, so placement is left to Windows Forms. A saved place gets back the title
+            // height that OnFormClosing took off its height.
+            if (!form1Position.FormBounds.IsEmpty)
+            {
+                MDICont.Bounds = form1Position.FormBounds;
+                MDICont.Height += 19;
+            }
             MDICont.WindowState = form1Position.WindowState;
             MDICont.Show();
 
@@ -164,6 +169,12 @@ using SHDocVw;
 
 
 
+		/// <summary>
+		/// The single-instance mutex; a static field keeps it from being collected, and so
+		/// released, while the program runs.
+		/// </summary>
+		static System.Threading.Mutex appMutex;
+
 		[STAThread]
 		static int Main()
 		{
@@ -197,8 +208,8 @@ using SHDocVw;
 				// WaitOne with a zero timeout tests the named mutex without waiting; if another
 				// process already owns it, Main shows a message and returns 0. An exception here
 				// is reported but does not stop startup.
-				System.Threading.Mutex m=new System.Threading.Mutex(false,"EvtaToApplicatinon"); 
-				if (!m.WaitOne(0,false)) 
+				appMutex=new System.Threading.Mutex(false,"EvtaToApplicatinon"); 
+				if (!appMutex.WaitOne(0,false)) 
 				{ 
 					MessageBox.Show("EvtaTo Already Running!"); 
 					return 0; 
@@ -392,9 +403,8 @@ using SHDocVw;
 			{
 
 				XmlSerializer serializer = new XmlSerializer(typeof(WindParams));
-				FileStream myFileStream = new FileStream(WindParams.ConfigWinFileName(), FileMode.Open);
-				rv= (WindParams)serializer.Deserialize(myFileStream);
-				myFileStream.Close();
+				using (FileStream myFileStream = new FileStream(WindParams.ConfigWinFileName(), FileMode.Open))
+					rv= (WindParams)serializer.Deserialize(myFileStream);
 
 				// Only a successfully loaded position is pulled back on screen; the defaults skip
 				// this step.
@@ -658,7 +668,7 @@ public class BrowserListener : SHDocVw.DWebBrowserEvents2
     public void InitICP() 
     {
 	    System.Runtime.InteropServices.UCOMIConnectionPointContainer cpCont = 
-		    (System.Runtime.InteropServices.UCOMIConnectionPointContainer) ie;
+		    (System.Runtime.InteropServices.UCOMIConnectionPointContainer) ie.GetOcx();
 	    Guid ig = typeof (SHDocVw.DWebBrowserEvents2).GUID;
 	    cpCont.FindConnectionPoint(ref ig, out icp);
 	    icp.Advise(this, out cookie);

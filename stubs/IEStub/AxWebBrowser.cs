@@ -5,8 +5,8 @@
  * runs the page's script, shows the page's text in a read-only text box, and raises IE's events in
  * IE's order (BeforeNavigate2, DownloadBegin, NavigateComplete2, TitleChange, DownloadComplete,
  * DocumentComplete, ProgressChange(0,0); NavigateError instead of the middle when the page cannot
- * be loaded). It is a connection point container for SHDocVw.DWebBrowserEvents2: an advised sink
- * gets the same events as calls of its methods. Its user clicks and double-clicks the page's
+ * be loaded). Its ActiveX object (GetOcx) is a connection point container for
+ * SHDocVw.DWebBrowserEvents2: an advised sink gets the same events as calls of its methods. Its user clicks and double-clicks the page's
  * elements in the text (the innermost element under the mouse gets the event), types an input's
  * new value or chooses a select's option in a small dialog, which raises the element's onchange.
  * No layout, styles or images.
@@ -24,7 +24,7 @@ using System.Windows.Forms;
 #pragma warning disable 67
 namespace AxSHDocVw
 {
-	public class AxWebBrowser : Control, ISupportInitialize, UCOMIConnectionPointContainer
+	public class AxWebBrowser : Control, ISupportInitialize
 	{
 		public event DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
 		public event EventHandler DownloadBegin;
@@ -272,11 +272,18 @@ namespace AxSHDocVw
 				return rd.ReadToEnd();
 		}
 
-		public void EnumConnectionPoints(out UCOMIEnumConnectionPoints ppEnum) { ppEnum = null; }
+		/// <summary>The control's ActiveX object, as AxHost gives it: the connection point container.</summary>
+		public object GetOcx() { return new Ocx(this); }
 
-		public void FindConnectionPoint(ref Guid riid, out UCOMIConnectionPoint ppCP)
+		private class Ocx : UCOMIConnectionPointContainer
 		{
-			ppCP = riid == typeof(SHDocVw.DWebBrowserEvents2).GUID ? new ConnectionPoint(this) : null;
+			private AxWebBrowser wb;
+			public Ocx(AxWebBrowser wb) { this.wb = wb; }
+			public void EnumConnectionPoints(out UCOMIEnumConnectionPoints ppEnum) { ppEnum = null; }
+			public void FindConnectionPoint(ref Guid riid, out UCOMIConnectionPoint ppCP)
+			{
+				ppCP = riid == typeof(SHDocVw.DWebBrowserEvents2).GUID ? new ConnectionPoint(wb) : null;
+			}
 		}
 
 		/// <summary>The DWebBrowserEvents2 connection point: Advise stores the sink, Unadvise removes it.</summary>
@@ -285,7 +292,7 @@ namespace AxSHDocVw
 			private AxWebBrowser wb;
 			public ConnectionPoint(AxWebBrowser wb) { this.wb = wb; }
 			public void GetConnectionInterface(out Guid pIID) { pIID = typeof(SHDocVw.DWebBrowserEvents2).GUID; }
-			public void GetConnectionPointContainer(out UCOMIConnectionPointContainer ppCPC) { ppCPC = wb; }
+			public void GetConnectionPointContainer(out UCOMIConnectionPointContainer ppCPC) { ppCPC = new Ocx(wb); }
 			public void Advise(object pUnkSink, out int pdwCookie)
 			{
 				pdwCookie = wb.nextCookie++;
