@@ -79,7 +79,7 @@ public class UploadTests
 	static bool Run(ConfigView v, Action whileRunning)
 	{
 		bool ended = false;
-		v.OnUplEndMetod = delegate { ended = true; };
+		v.OnUploadEndMethod = delegate { ended = true; };
 		Ctl<Button>(v, "btnStartUpload").PerformClick();
 		if (whileRunning != null)
 			whileRunning();

@@ -127,7 +127,7 @@ public class UploadViewTests
 		{
 			v.Show();
 			bool ended = false;
-			v.OnUplEndMetod = delegate { ended = true; };
+			v.OnUploadEndMethod = delegate { ended = true; };
 			v.AllSettingsLoad("uvB" + tag);
 			v.UploadFromSubset();
 			WaitFor(() => ended);
@@ -155,7 +155,7 @@ public class UploadViewTests
 			{
 				v.Show();
 				bool ended = false;
-				v.OnUplEndMetod = delegate { ended = true; };
+				v.OnUploadEndMethod = delegate { ended = true; };
 				v.UpLoadStart();
 				Assert.IsTrue(v.CP_EXIST);
 				WaitFor(() => ended);

@@ -181,11 +181,11 @@ namespace EvtaToTests
 			Assert.AreEqual(101, id2);
 			Assert.Less(db.SubsetEdit(id2, "Inbox"), 0);
 			Assert.AreEqual(id2, db.SubsetEdit(id2, "Renamed"));
-			DataView dv = db.SubsetLis();
+			DataView dv = db.SubsetList();
 			Assert.AreEqual(3, dv.Count);
 			Assert.AreEqual(1, (int)dv[0]["ID"]);
 			db.SubsetDelete(id);
-			Assert.AreEqual(2, db.SubsetLis().Count);
+			Assert.AreEqual(2, db.SubsetList().Count);
 		}
 
 		[Test]

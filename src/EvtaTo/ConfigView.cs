@@ -69,7 +69,7 @@ namespace EvtaTo
 		private System.Windows.Forms.Button button3;
 		private System.Windows.Forms.CheckBox checkBox2;
 private System.Windows.Forms.GroupBox groupBox2;
-private System.Windows.Forms.GroupBox grpSearchPAram;
+private System.Windows.Forms.GroupBox grpSearchParam;
 /// <summary>
 /// Reset before each run is queued and set by Stop; the loop checks it before starting each source,
 /// so a source already playing ends through PlayEnd rather than through this flag.
@@ -83,7 +83,7 @@ bool StopUpload = false;
 		/// <summary>
 		/// Run on the view's thread when an upload ends; the command line starts its next set there.
 		/// </summary>
-		public MethodInvoker OnUplEndMetod = null;
+		public MethodInvoker OnUploadEndMethod = null;
 		/// <summary>
 		/// True from Start until the run's end; RunJobs collects the ids of the jobs its players saved.
 		/// </summary>
@@ -219,7 +219,7 @@ bool StopUpload = false;
 			this.txtSubsetName = new System.Windows.Forms.TextBox();
 			this.label4 = new System.Windows.Forms.Label();
 			this.panel1 = new System.Windows.Forms.Panel();
-			this.grpSearchPAram = new System.Windows.Forms.GroupBox();
+			this.grpSearchParam = new System.Windows.Forms.GroupBox();
 			this.txtCity = new System.Windows.Forms.TextBox();
 			this.label5 = new System.Windows.Forms.Label();
 			this.txtMaxJobsNumber = new System.Windows.Forms.TextBox();
@@ -247,7 +247,7 @@ bool StopUpload = false;
 			this.btnStopUpload = new System.Windows.Forms.Button();
 			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
 			this.panel1.SuspendLayout();
-			this.grpSearchPAram.SuspendLayout();
+			this.grpSearchParam.SuspendLayout();
 			this.grpSubset.SuspendLayout();
 			this.grpScriptFilter.SuspendLayout();
 			this.groupBox2.SuspendLayout();
@@ -341,7 +341,7 @@ bool StopUpload = false;
 			// 
 			this.panel1.BackColor = System.Drawing.SystemColors.Control;
 			this.panel1.Controls.AddRange(new System.Windows.Forms.Control[] {
-																				 this.grpSearchPAram,
+																				 this.grpSearchParam,
 																				 this.grpSubset,
 																				 this.pictureBox1,
 																				 this.lblStatusBar,
@@ -354,9 +354,9 @@ bool StopUpload = false;
 			this.panel1.Size = new System.Drawing.Size(656, 456);
 			this.panel1.TabIndex = 10;
 			// 
-			// grpSearchPAram
+			// grpSearchParam
 			// 
-			this.grpSearchPAram.Controls.AddRange(new System.Windows.Forms.Control[] {
+			this.grpSearchParam.Controls.AddRange(new System.Windows.Forms.Control[] {
 																						 this.txtCity,
 																						 this.label5,
 																						 this.chbxListJobSource,
@@ -369,11 +369,11 @@ bool StopUpload = false;
 																						 this.chbxUpLoadMax,
 																						 this.chbxDeleteEvtaToInclSaved,
 																						 this.chbxDeleteEvtaTo});
-			this.grpSearchPAram.Location = new System.Drawing.Point(8, 8);
-			this.grpSearchPAram.Name = "grpSearchPAram";
-			this.grpSearchPAram.Size = new System.Drawing.Size(288, 320);
-			this.grpSearchPAram.TabIndex = 21;
-			this.grpSearchPAram.TabStop = false;
+			this.grpSearchParam.Location = new System.Drawing.Point(8, 8);
+			this.grpSearchParam.Name = "grpSearchParam";
+			this.grpSearchParam.Size = new System.Drawing.Size(288, 320);
+			this.grpSearchParam.TabIndex = 21;
+			this.grpSearchParam.TabStop = false;
 			// 
 			// txtCity
 			// 
@@ -627,7 +627,7 @@ bool StopUpload = false;
 			this.Text = "UpLoadView";
 			this.Resize += new System.EventHandler(this.UpLoadView_Resize);
 			this.panel1.ResumeLayout(false);
-			this.grpSearchPAram.ResumeLayout(false);
+			this.grpSearchParam.ResumeLayout(false);
 			this.grpSubset.ResumeLayout(false);
 			this.grpScriptFilter.ResumeLayout(false);
 			this.groupBox2.ResumeLayout(false);
@@ -756,7 +756,7 @@ bool StopUpload = false;
 		/// Runs before any source plays. It deletes the data table's rows through the player's
 		/// static DBExec: all of them with Include Saved, else those not saved.
 		/// </summary>
-		void CheckDelateAllOldJobs()
+		void CheckDeleteAllOldJobs()
 		{
 			if (!JobsParams.DeleteOldJobs)
 				return;
@@ -826,7 +826,7 @@ bool StopUpload = false;
 			// is shown beside it.
 			IXHT.WebBrowsHostPl.UploadedJobsTotal = 0;
 
-			CheckDelateAllOldJobs();
+			CheckDeleteAllOldJobs();
 
 
 			for (int i = 0; i < chkedLst.Length; i++)
@@ -866,7 +866,7 @@ bool StopUpload = false;
 				while (!CurrentPlayer.PlayEnd ) 
 				{
 					System.Threading.Thread.Sleep(1000);
-					StatusText("Uploading: " + srcName + " current:"  + CurrentPlayer.UploadedJobsCurent + " total:" + IXHT.WebBrowsHostPl.UploadedJobsTotal);
+					StatusText("Uploading: " + srcName + " current:"  + CurrentPlayer.UploadedJobsCurrent + " total:" + IXHT.WebBrowsHostPl.UploadedJobsTotal);
 				}
 				int runningTime = CurrentPlayer.RunningTime();
 				// Divides by 1000 with integer division; for example, 65400 becomes 65.
@@ -937,13 +937,13 @@ bool StopUpload = false;
 		}
 
 		/// <summary>
-		/// Ends a run: OnUplEndMetod is queued to the view's thread, as the run may end on a pool thread.
+		/// Ends a run: OnUploadEndMethod is queued to the view's thread, as the run may end on a pool thread.
 		/// </summary>
 		void UploadEnd()
 		{
 			UploadRun = false;
-			if (OnUplEndMetod != null)
-				BeginInvoke(OnUplEndMetod);
+			if (OnUploadEndMethod != null)
+				BeginInvoke(OnUploadEndMethod);
 		}
 
 		private void pictureBox1_Click(object sender, System.EventArgs e)

@@ -24,7 +24,7 @@ namespace EvtaTo
 		{
 			InitializeComponent();
 
-			foreach (DataRowView r in new HTDB().SubsetLis())
+			foreach (DataRowView r in new HTDB().SubsetList())
 			{
 				cmbSubset.Items.Add(r["Name"]);
 			}

@@ -5,7 +5,7 @@
  * with id hdnAction makes DHTMLEvtClick read hdnAction, hdnVal1 and hdnVal2, and ProcessEvent
  * changes ViewParam and reloads. The window calls back into the page by name through its script
  * object (SelNext, SelPrev, PopUpNext, PopUpPrev). ViewParam, Ddoc and the
- * ScipLoading/start/LoadCnt guards are shared by every path. Ddoc is rebuilt on each list
+ * SkipLoading/start/LoadCnt guards are shared by every path. Ddoc is rebuilt on each list
  * DocumentComplete, so events must be rewired after every load.
  */
 using System;
@@ -31,7 +31,7 @@ namespace EvtaTo
         /// sets the title.
         /// </summary>
         public BrowserLsr axWBJobList;
-        private AxSHDocVw.AxWebBrowser axWBDeatil;
+        private AxSHDocVw.AxWebBrowser axWBDetail;
         private EvtaTo.Windows.Forms.CollapsibleSplitter splitter1;
         /// <summary>
         /// Temp file path for the list page, created on the first LoadPage, overwritten on every
@@ -51,7 +51,7 @@ namespace EvtaTo
         /// </summary>
         IEExample.DHTMLDoc Ddoc = null;
 
-        double HeightTatio= 2;
+        double HeightRatio= 2;
         public IXUTIL.JobsViewParams ViewParam = null;
         private System.Windows.Forms.ToolBar toolBar1;
         private System.Windows.Forms.ComboBox cbxSubsets;
@@ -79,7 +79,7 @@ namespace EvtaTo
         /// Kept true while the subset combo is being bound, so the selection changes that binding
         /// causes do not start page loads.
         /// </summary>
-        public bool ScipLoading = true;
+        public bool SkipLoading = true;
         /// <summary>
         /// Counts loads that passed the guards; only the first load may run inside the 6-second
         /// window after construction.
@@ -100,7 +100,7 @@ namespace EvtaTo
 
             // The detail pane starts at a third of the form height; Form1_Resize later sets it to
             // half on every resize.
-            axWBDeatil.Height = Height / 3;
+            axWBDetail.Height = Height / 3;
 
             Init();
 
@@ -150,7 +150,7 @@ namespace EvtaTo
 			this.components = new System.ComponentModel.Container();
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(JobsView));
 			this.axWBJobList = new EvtaTo.BrowserLsr();
-			this.axWBDeatil = new AxSHDocVw.AxWebBrowser();
+			this.axWBDetail = new AxSHDocVw.AxWebBrowser();
 			this.splitter1 = new EvtaTo.Windows.Forms.CollapsibleSplitter();
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.toolBar1 = new System.Windows.Forms.ToolBar();
@@ -169,7 +169,7 @@ namespace EvtaTo
 			this.menuItemShowDetail = new System.Windows.Forms.MenuItem();
 			this.menuItemRefresh = new System.Windows.Forms.MenuItem();
 			((System.ComponentModel.ISupportInitialize)(this.axWBJobList)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.axWBDeatil)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.axWBDetail)).BeginInit();
 			this.panel1.SuspendLayout();
 			this.toolBar1.SuspendLayout();
 			this.SuspendLayout();
@@ -186,20 +186,20 @@ namespace EvtaTo
 			this.axWBJobList.DocumentCompleteExt += new DocumentCompleteEventHandler(this.axWBJobList_DocumentComplete);
 			this.axWBJobList.DocumentComplete += new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(this.axWBJobList_DocumentComplete);
 			// 
-			// axWBDeatil
+			// axWBDetail
 			// 
-			this.axWBDeatil.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.axWBDeatil.Enabled = true;
-			this.axWBDeatil.Location = new System.Drawing.Point(0, 350);
-			this.axWBDeatil.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axWBDeatil.OcxState")));
-			this.axWBDeatil.Size = new System.Drawing.Size(500, 150);
-			this.axWBDeatil.TabIndex = 1;
-			this.axWBDeatil.Resize += new System.EventHandler(this.axWBDeatil_Resize);
-			this.axWBDeatil.DocumentComplete += new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(this.axWBDeatil_DocumentComplete);
+			this.axWBDetail.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.axWBDetail.Enabled = true;
+			this.axWBDetail.Location = new System.Drawing.Point(0, 350);
+			this.axWBDetail.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axWBDetail.OcxState")));
+			this.axWBDetail.Size = new System.Drawing.Size(500, 150);
+			this.axWBDetail.TabIndex = 1;
+			this.axWBDetail.Resize += new System.EventHandler(this.axWBDetail_Resize);
+			this.axWBDetail.DocumentComplete += new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(this.axWBDetail_DocumentComplete);
 			// 
 			// splitter1
 			// 
-			this.splitter1.ControlToHide = this.axWBDeatil;
+			this.splitter1.ControlToHide = this.axWBDetail;
 			this.splitter1.ControlToShow = this.panel1;
 			this.splitter1.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.splitter1.ExpandParentForm = false;
@@ -341,7 +341,7 @@ namespace EvtaTo
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 																		  this.panel1,
 																		  this.splitter1,
-																		  this.axWBDeatil});
+																		  this.axWBDetail});
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "JobsView";
 			this.Text = "Jobs View";
@@ -352,7 +352,7 @@ namespace EvtaTo
 			this.Activated += new System.EventHandler(this.JobsView_Activated);
 			this.Layout += new System.Windows.Forms.LayoutEventHandler(this.Form1_Layout);
 			((System.ComponentModel.ISupportInitialize)(this.axWBJobList)).EndInit();
-			((System.ComponentModel.ISupportInitialize)(this.axWBDeatil)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.axWBDetail)).EndInit();
 			this.panel1.ResumeLayout(false);
 			this.toolBar1.ResumeLayout(false);
 			this.ResumeLayout(false);
@@ -413,10 +413,10 @@ namespace EvtaTo
 		}
         private void CalcRatio()
         {
-            HeightTatio = this.Height/axWBDeatil.Height;
+            HeightRatio = this.Height/axWBDetail.Height;
         }
 
-        private void axWBDeatil_Resize(object sender, System.EventArgs e)
+        private void axWBDetail_Resize(object sender, System.EventArgs e)
         {
         }
 		/// <summary>
@@ -425,7 +425,7 @@ namespace EvtaTo
 		/// </summary>
 		private void Form1_Resize(object sender, System.EventArgs e)
 		{
-			axWBDeatil.Height = this.Height/2;
+			axWBDetail.Height = this.Height/2;
 		}
 
 		private void Form1_Layout(object sender, System.Windows.Forms.LayoutEventArgs e)
@@ -447,7 +447,7 @@ namespace EvtaTo
         {
             if(ViewParam == null)
                 return;
-            if( ScipLoading )
+            if( SkipLoading )
                 return;
             TimeSpan ts = DateTime.Now.Subtract(start);
             ut.Trace("LoadPage:",ts.TotalMilliseconds.ToString(),IXUTIL.ut.l.Mid);
@@ -490,7 +490,7 @@ namespace EvtaTo
             HTMLLib hth = new HTMLLib(HTMLDetailsFileName);
             hth.LoadDetailsPage(id,str1);
             ut.FileWrite(str1.ToString(),HTMLDetailsFileName);
-            Navigate(HTMLDetailsFileName,this.axWBDeatil);
+            Navigate(HTMLDetailsFileName,this.axWBDetail);
         }
 
 
@@ -584,7 +584,7 @@ namespace EvtaTo
         }
 
 
-        private void axWBDeatil_DocumentComplete(object sender, AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEvent e)
+        private void axWBDetail_DocumentComplete(object sender, AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEvent e)
         {
             this.Cursor = Cursors.Default;
         }
@@ -861,7 +861,7 @@ namespace EvtaTo
         {
             if(ViewParam == null)
                 return;
-            if( ScipLoading )
+            if( SkipLoading )
                 return;
             if(cbxSubsets.SelectedValue==null)
                 return;
@@ -884,7 +884,7 @@ namespace EvtaTo
         }
 
         /// <summary>
-        /// DropDownList stops typed text, and ScipLoading brackets the DataSource assignment. Each
+        /// DropDownList stops typed text, and SkipLoading brackets the DataSource assignment. Each
         /// row's Name is trimmed in the bound data itself.
         /// </summary>
         private void LoadSubsets()
@@ -892,9 +892,9 @@ namespace EvtaTo
             cbxSubsets.DropDownStyle = ComboBoxStyle.DropDownList;
             HTDB  htdb = new HTDB();
 
-            ScipLoading = true;
+            SkipLoading = true;
             cbxSubsets.BeginUpdate();
-            cbxSubsets.DataSource = htdb.SubsetLis();
+            cbxSubsets.DataSource = htdb.SubsetList();
             cbxSubsets.DisplayMember = "Name";
             cbxSubsets.ValueMember = "ID";
             for (int i=0;i < cbxSubsets.Items.Count;i++)
@@ -905,7 +905,7 @@ namespace EvtaTo
                 drv["Name"] = ((string)drv["Name"]).Trim();
             }
             cbxSubsets.EndUpdate();
-            ScipLoading = false;
+            SkipLoading = false;
         }
 
         /// <summary>
@@ -977,7 +977,7 @@ namespace EvtaTo
             }
         }
 
-        private void tbbtnNext_Clic()
+        private void tbbtnNext_Click()
         {
         }
 

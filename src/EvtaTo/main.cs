@@ -273,8 +273,8 @@ using SHDocVw;
 
             // Assigned only when empty, so repeated calls for later settings names do not chain a
             // second end handler.
-            if (MDICont.ConfView.OnUplEndMetod == null)
-					MDICont.ConfView.OnUplEndMetod = new System.Windows.Forms.MethodInvoker(this.RunUpLoadEnd);
+            if (MDICont.ConfView.OnUploadEndMethod == null)
+					MDICont.ConfView.OnUploadEndMethod = new System.Windows.Forms.MethodInvoker(this.RunUpLoadEnd);
 
 
 			// Loads the named settings set into the view, which RunUpLoadStart then relies on
@@ -309,7 +309,7 @@ using SHDocVw;
 
 
 		/// <summary>
-		/// Called through OnUplEndMetod after each upload. For args of length 4 and curCommLine 2,
+		/// Called through OnUploadEndMethod after each upload. For args of length 4 and curCommLine 2,
 		/// 2 &lt; 3 advances to index 3 and runs it; on the next end 3 &lt; 3 fails and the
 		/// application exits.
 		/// </summary>
@@ -769,7 +769,7 @@ namespace EvtaTo
 		/// <summary>
 		/// Stays false within this class, so status-text and command-state traces are off.
 		/// </summary>
-		private bool VerbosTrace = false;
+		private bool VerboseTrace = false;
 		/// <summary>
 		/// Per-download latch: DownloadBegin clears it, and DocumentComplete or the first
 		/// zero-progress report sets it, allowing at most one DocumentCompleteExt per cycle.
@@ -869,7 +869,7 @@ namespace EvtaTo
 
 		private void axWebBrowser1_StatusTextChange(object sender, AxSHDocVw.DWebBrowserEvents2_StatusTextChangeEvent e)
 		{
-			if (VerbosTrace)
+			if (VerboseTrace)
 			{   
 				ut.Trace("StatusTextChange: "+e.text, ut.l.u);
 			}     
@@ -905,7 +905,7 @@ namespace EvtaTo
 
 		private void axWebBrowser1_CommandStateChange(object sender, AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEvent e)
 		{
-			if (VerbosTrace)
+			if (VerboseTrace)
 			{   
 				ut.Trace("CommandStateChange: command="+e.command+", enable="+e.enable, ut.l.u);
 			}

@@ -25,7 +25,7 @@ namespace IXHT
 		public JobsUploadParams JobsParams = new JobsUploadParams();
 		public volatile bool PlayEnd = false;
 		/// <summary>Jobs saved by this player, and by all players since the caller reset it.</summary>
-		public int UploadedJobsCurent = 0;
+		public int UploadedJobsCurrent = 0;
 		public static int UploadedJobsTotal = 0;
 		/// <summary>The data ids of the jobs this player saved, in order (ints).</summary>
 		public ArrayList SavedIDs = ArrayList.Synchronized(new ArrayList());
@@ -154,7 +154,7 @@ namespace IXHT
 			}
 			SavedIDs.Add(id);
 			Interlocked.Increment(ref UploadedJobsTotal);
-			if (Interlocked.Increment(ref UploadedJobsCurent) >= JobsParams.UploadedJobsMax && JobsParams.UploadedJobsMax > 0)
+			if (Interlocked.Increment(ref UploadedJobsCurrent) >= JobsParams.UploadedJobsMax && JobsParams.UploadedJobsMax > 0)
 			{
 				PlayEnd = true;
 			}

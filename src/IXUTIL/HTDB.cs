@@ -187,7 +187,7 @@ namespace IXUTIL
 		}
 
 		/// <summary>The folders (ID, Name) of type 1, the Inbox first.</summary>
-		public DataView SubsetLis()
+		public DataView SubsetList()
 		{
 			return getDataView("SELECT ID, Name FROM SUBSETS WHERE Type = 1 ORDER BY ID");
 		}
