@@ -22,7 +22,7 @@ namespace EvtaTo
         /// Set by the constructor to the HTML file's directory; stylesheet and image links are
         /// built from it with a CSS subfolder appended.
         /// </summary>
-        public string cssfile = "";
+        public string HTMLDir = "";
         /// <summary>
         /// Created lazily by each page loader and set back to null after CloseConnection, so every
         /// page load works on a fresh HTDB; add_td reads through this field and so only works while
@@ -37,7 +37,7 @@ namespace EvtaTo
         public HTMLLib(string _HTMLFileName)
         {
             HTMLFileName = _HTMLFileName;
-            cssfile = Path.GetDirectoryName(HTMLFileName);
+            HTMLDir = Path.GetDirectoryName(HTMLFileName);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace EvtaTo
             buf.add(new String[]{ "<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.0 Transitional//EN\">",
             "<TITLE>Evtato</TITLE>",
             "<meta content=\"JavaScript\" name=\"vs_defaultClientScript\">",
-            "<HTML><HEAD>\r\n","<LINK href='"+cssfile+"\\CSS\\evtato.css' rel='stylesheet'>\r\n",
+            "<HTML><HEAD>\r\n","<LINK href='"+HTMLDir+"\\CSS\\evtato.css' rel='stylesheet'>\r\n",
             "<STYLE> .HeadBtn { FONT-WEIGHT: bolder; FONT-SIZE: 7pt; COLOR: black; BACKGROUND-COLOR:#dfe4e8; font-variant:small-caps; }\r\n\t    SPAN { COLOR:dodgerblue; FONT-SIZE:10pt; }\r\n\t    .TitleMain { cursor: default; }\r\n       </STYLE>"});
             // Script shared state: AlreadySelId holds the id of the highlighted row, and the hover
             // handlers skip that row so hovering never wipes the selection colour. sbm is the
@@ -289,7 +289,7 @@ function document_onsubmit(){
  /// hover handlers defined here are never attached. The form has no onsubmit handler.
  /// </summary>
  public void DetailsHeader(TStr buf) {
-            // Same value the constructor stores in cssfile, derived again from HTMLFileName.
+            // Same value the constructor stores in HTMLDir, derived again from HTMLFileName.
             string ImgDir = Path.GetDirectoryName(HTMLFileName);
             buf.add(new String[]{ "<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.0 Transitional//EN\">",
             "<TITLE>Evtato</TITLE>",
@@ -507,7 +507,7 @@ function sbm(action, par1){
             "<input type='submit' id='btnSubm' value='Search' class='Bsbttn' NAME='btnSubm' style='WIDTH: 30pt'>&nbsp;"});
             // The icon sends SaveSearch with the value 10 through sbm.
             buf.addnl(new String[] { 
-            "<img src='file:///"+this.cssfile+"\\CSS\\foldbl.ico' onclick=javascript:sbm('SaveSearch','10'); alt='Save search result to folder.' align='absMiddle' class='ItemStyle' >&nbsp;"});
+            "<img src='file:///"+this.HTMLDir+"\\CSS\\foldbl.ico' onclick=javascript:sbm('SaveSearch','10'); alt='Save search result to folder.' align='absMiddle' class='ItemStyle' >&nbsp;"});
             
             // Changing the page size sends PageSize with the chosen number straight away.
             buf.add(new String[] { 
@@ -531,7 +531,7 @@ function sbm(action, par1){
                   });
             // The chosen path ends with a closing quote, and the next line prepends the opening
             // quote, giving src='…' around the arrow image.
-            string img_opts =(ViewParam.SortDesc ? "file:///"+this.cssfile+"\\CSS\\sort_desc.jpg'" : "file:///"+this.cssfile+"\\CSS\\sort_asc.jpg'");
+            string img_opts =(ViewParam.SortDesc ? "file:///"+this.HTMLDir+"\\CSS\\sort_desc.jpg'" : "file:///"+this.HTMLDir+"\\CSS\\sort_asc.jpg'");
             img_opts = "'" + img_opts;
             string myImg = "<img align=absmiddle src="+img_opts+">";
             // Each header cell sends Sort with its column name; sortimage puts the arrow only on

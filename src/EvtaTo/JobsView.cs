@@ -98,7 +98,7 @@ namespace EvtaTo
 			InitializeComponent();
             SetResource();
 
-            // The detail pane starts at a third of the form height; Form1_Resize later sets it to
+            // The detail pane starts at a third of the form height; JobsView_Resize later sets it to
             // half on every resize.
             axWBDetail.Height = Height / 3;
 
@@ -345,12 +345,12 @@ namespace EvtaTo
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "JobsView";
 			this.Text = "Jobs View";
-			this.Resize += new System.EventHandler(this.Form1_Resize);
+			this.Resize += new System.EventHandler(this.JobsView_Resize);
 			this.MdiChildActivate += new System.EventHandler(this.JobsView_MdiChildActivate);
-			this.Load += new System.EventHandler(this.Form1_Load);
-			this.Closed += new System.EventHandler(this.Form1_Closed);
+			this.Load += new System.EventHandler(this.JobsView_Load);
+			this.Closed += new System.EventHandler(this.JobsView_Closed);
 			this.Activated += new System.EventHandler(this.JobsView_Activated);
-			this.Layout += new System.Windows.Forms.LayoutEventHandler(this.Form1_Layout);
+			this.Layout += new System.Windows.Forms.LayoutEventHandler(this.JobsView_Layout);
 			((System.ComponentModel.ISupportInitialize)(this.axWBJobList)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.axWBDetail)).EndInit();
 			this.panel1.ResumeLayout(false);
@@ -365,7 +365,7 @@ namespace EvtaTo
         /// <summary>
         /// Ddoc is still null at load time, so this focuses the list browser control itself.
         /// </summary>
-        private void Form1_Load(object sender, System.EventArgs e)
+        private void JobsView_Load(object sender, System.EventArgs e)
         {
             SetFocusIE();
         }
@@ -383,7 +383,7 @@ namespace EvtaTo
 		/// <summary>
 		/// Removes both temp HTML files; a failed delete is swallowed so closing always completes.
 		/// </summary>
-		private void Form1_Closed(object sender, System.EventArgs e)
+		private void JobsView_Closed(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -423,12 +423,12 @@ namespace EvtaTo
 		/// Example: resizing the form to 600 pixels high sets the detail pane to 300, replacing any
 		/// height set with the splitter.
 		/// </summary>
-		private void Form1_Resize(object sender, System.EventArgs e)
+		private void JobsView_Resize(object sender, System.EventArgs e)
 		{
 			axWBDetail.Height = this.Height/2;
 		}
 
-		private void Form1_Layout(object sender, System.Windows.Forms.LayoutEventArgs e)
+		private void JobsView_Layout(object sender, System.Windows.Forms.LayoutEventArgs e)
 		{
 		}
 
@@ -794,8 +794,8 @@ namespace EvtaTo
         {
             if (this.Ddoc == null)
                 return;
-            object script_ = this.Ddoc.Script;
-            script_.GetType().InvokeMember(func_name, BindingFlags.InvokeMethod, null, script_, null);
+            object script = this.Ddoc.Script;
+            script.GetType().InvokeMember(func_name, BindingFlags.InvokeMethod, null, script, null);
         }
 
         private void DocSubmit()

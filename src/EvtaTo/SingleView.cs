@@ -90,19 +90,19 @@ namespace EvtaTo
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "SingleView";
 			this.Text = "Jobs View";
-			this.Load += new System.EventHandler(this.Form1_Load);
-			this.Closed += new System.EventHandler(this.Form1_Closed);
+			this.Load += new System.EventHandler(this.SingleView_Load);
+			this.Closed += new System.EventHandler(this.SingleView_Closed);
 			((System.ComponentModel.ISupportInitialize)(this.axWBJobList)).EndInit();
 			this.ResumeLayout(false);
 
 		}
 		#endregion
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void SingleView_Load(object sender, System.EventArgs e)
 		{
 			Start();
 		}
 
-		private void Form1_Closed(object sender, System.EventArgs e)
+		private void SingleView_Closed(object sender, System.EventArgs e)
 		{
 			if(HTMLFileName != null)
 				File.Delete(HTMLFileName);
@@ -312,10 +312,10 @@ namespace EvtaTo
 
 
 			HTDB db = new HTDB();
-			JobsViewParams o = new JobsViewParams();
+			JobsViewParams viewParam = new JobsViewParams();
 			// Reads all stored postings through HTDB; each field passes through db.dbv and is
 			// HTML-encoded before it is written into a cell.
-			IDataReader rdr = db.GetAllDATA(ref o);
+			IDataReader rdr = db.GetAllDATA(ref viewParam);
 
 			buf.add(
 				"<table id='tblMain' width='100%' cellSpacing='0' cellPadding='0' border='0'>\r\n" +

@@ -35,7 +35,7 @@ namespace EvtaTo
         /// Cursor position in screen coordinates, stored on every mouse button press and converted
         /// back to grid coordinates by LoadSelID and the double-click handler.
         /// </summary>
-        System.Drawing.Point rightMouseDownPoint;
+        System.Drawing.Point mouseDownPoint;
 		IXUTIL.HTDB		dbobj =	new IXUTIL.HTDB();
 		/// <summary>
 		/// Shared selection state. LoadSelID writes SelID and SelName, and the menu handlers read
@@ -348,38 +348,38 @@ namespace EvtaTo
 			ts1.SelectionForeColor = Color.WhiteSmoke;
 
 			// create a new text box column
-			DataGridTextBoxColumn colHead = new DataGridTextBoxColumn();
+			DataGridTextBoxColumn colID = new DataGridTextBoxColumn();
 			// The ID column is hidden at width 0 but stays first. Code elsewhere reads the ID as
 			// column 0 of the row.
-			colHead.MappingName = "ID";
-			colHead.HeaderText = "";
-			colHead.ReadOnly = true;
-			colHead.Width = 0;
-			ts1.GridColumnStyles.Add(colHead);
+			colID.MappingName = "ID";
+			colID.HeaderText = "";
+			colID.ReadOnly = true;
+			colID.Width = 0;
+			ts1.GridColumnStyles.Add(colID);
 
 			// The icon column calls MyGetImageIndexForRow with each row's ID and draws from
 			// imageList1.
-			DataGridIconTextColumn prodName  = new DataGridIconTextColumn(imageList1,new delegateGetIconIndexForRow (MyGetImageIndexForRow));
-			prodName.MappingName = "Name";
-			prodName.HeaderText = "Name";
-			prodName.ReadOnly = true;
-			prodName.Width = 300;
-			ts1.GridColumnStyles.Add(prodName);
+			DataGridIconTextColumn colName  = new DataGridIconTextColumn(imageList1,new delegateGetIconIndexForRow (MyGetImageIndexForRow));
+			colName.MappingName = "Name";
+			colName.HeaderText = "Name";
+			colName.ReadOnly = true;
+			colName.Width = 300;
+			ts1.GridColumnStyles.Add(colName);
 
-			DataGridTextBoxColumn colSub = new DataGridTextBoxColumn();
-			colSub.MappingName = "moddate";
-			colSub.HeaderText = "Modified";
-			colSub.ReadOnly = true;
-			colSub.Width = 120;
-			ts1.GridColumnStyles.Add(colSub);
+			DataGridTextBoxColumn colModified = new DataGridTextBoxColumn();
+			colModified.MappingName = "moddate";
+			colModified.HeaderText = "Modified";
+			colModified.ReadOnly = true;
+			colModified.Width = 120;
+			ts1.GridColumnStyles.Add(colModified);
 
-			DataGridTextBoxColumn colType = new DataGridTextBoxColumn();
-			colType.MappingName = "Nr";
-			colType.HeaderText = "Jobs Found";
-			colType.ReadOnly = true;
-			colType.Width = 90;
-			colType.Alignment =HorizontalAlignment.Right;
-			ts1.GridColumnStyles.Add(colType);
+			DataGridTextBoxColumn colJobsFound = new DataGridTextBoxColumn();
+			colJobsFound.MappingName = "Nr";
+			colJobsFound.HeaderText = "Jobs Found";
+			colJobsFound.ReadOnly = true;
+			colJobsFound.Width = 90;
+			colJobsFound.Alignment =HorizontalAlignment.Right;
+			ts1.GridColumnStyles.Add(colJobsFound);
 			// Add the tablestyle to the datagrid 
 			dataGrid1.TableStyles.Clear();
 			dataGrid1.TableStyles.Add(ts1);
@@ -478,7 +478,7 @@ namespace EvtaTo
 		private	void LoadSelID()
 
 		{
-			Point	pt =	dataGrid1.PointToClient(rightMouseDownPoint);
+			Point	pt =	dataGrid1.PointToClient(mouseDownPoint);
 			int		row = dataGrid1.HitTest(pt).Row;
 			DataView	dv =	(DataView)dataGrid1.DataSource;
 			if (row > dv.Table.Rows.Count) 
@@ -486,10 +486,10 @@ namespace EvtaTo
 
 			BindingManagerBase bm =	this.BindingContext[dataGrid1.DataSource,dataGrid1.DataMember];
 			DataRow dr =	((DataRowView)(bm.Current)).Row;
-			int	tmp =	(int)dr[0];
-			if (tmp !=0)
+			int	id =	(int)dr[0];
+			if (id !=0)
 			{
-				SelID =	tmp;
+				SelID =	id;
 				SelName = (string)dr[1];
 				SelName = SelName.Trim();
 			}
@@ -497,7 +497,7 @@ namespace EvtaTo
 		}
 		private void dataGrid1_MouseDown(object sender, MouseEventArgs e)
 		{
-			this.rightMouseDownPoint = Cursor.Position;
+			this.mouseDownPoint = Cursor.Position;
 		}
 
 
@@ -507,7 +507,7 @@ namespace EvtaTo
 		}
 		private void dataGrid1_DoubleClick(object sender, EventArgs e)
 		{
-			Point pt = dataGrid1.PointToClient(rightMouseDownPoint);
+			Point pt = dataGrid1.PointToClient(mouseDownPoint);
 			// Only a double-click on a data cell opens a folder. Headers and empty space are
 			// ignored.
 			if (dataGrid1.HitTest(pt).Type != System.Windows.Forms.DataGrid.HitTestType.Cell) 

@@ -41,7 +41,7 @@ using SHDocVw;
 		/// Shared window state: loaded in the constructor, updated by OnFormClosing and written to
 		/// disk in OnApplicationExit.
 		/// </summary>
-		static public WindParams form1Position;
+		static public WindParams winParams;
 		public static int returnCode = 0; //приложение вызвано из командной строки, код возврата
 
 		int curCommLine = 2 ; // текущее задание в командной строке, начинаем с третьего параметра 1 - /u 2-my_settings 
@@ -63,16 +63,16 @@ using SHDocVw;
 			MDICont.Closing += new System.ComponentModel.CancelEventHandler(this.OnFormClosing);
 
             ConfigLoad();
-			form1Position = WindParams.ConfigWinLoad();
+			winParams = WindParams.ConfigWinLoad();
             // With no saved file, ConfigWinLoad returns defaults, an empty rectangle, which is not
             // assigned, so placement is left to Windows Forms. A saved place gets back the title
             // height that OnFormClosing took off its height.
-            if (!form1Position.FormBounds.IsEmpty)
+            if (!winParams.FormBounds.IsEmpty)
             {
-                MDICont.Bounds = form1Position.FormBounds;
+                MDICont.Bounds = winParams.FormBounds;
                 MDICont.Height += 19;
             }
-            MDICont.WindowState = form1Position.WindowState;
+            MDICont.WindowState = winParams.WindowState;
             MDICont.Show();
 
 			// fool test 
@@ -125,7 +125,7 @@ using SHDocVw;
 				ConfigSave();
 
 				//save form state
-				form1Position.ConfigWinSave();
+				winParams.ConfigWinSave();
 			}
 			catch
 			{
@@ -144,10 +144,10 @@ using SHDocVw;
 				Form cont = (Form)sender;
 				if (cont.WindowState != FormWindowState.Minimized && cont.WindowState != FormWindowState.Maximized)
 				{
-					form1Position.FormBounds = cont.Bounds;
-					form1Position.FormBounds.Height -=  19; //вычитаем высоту title
+					winParams.FormBounds = cont.Bounds;
+					winParams.FormBounds.Height -=  19; //вычитаем высоту title
 				}
-				form1Position.WindowState = cont.WindowState;
+				winParams.WindowState = cont.WindowState;
 			}
         }
 
@@ -179,7 +179,7 @@ using SHDocVw;
 		static int Main()
 		{
 			// Usage text shown when the first argument is present but is not "/u".
-			string me = "AAJobs.exe /u settings_name [settings_name]";
+			string usage = "AAJobs.exe /u settings_name [settings_name]";
 
 			string[] args= System.Environment.GetCommandLineArgs();
 
@@ -189,7 +189,7 @@ using SHDocVw;
 			{
 				if (args[1] != "/u") 
 				{
-					MessageBox.Show(me); 
+					MessageBox.Show(usage); 
 					return 0;
 				}
 			}
@@ -263,12 +263,12 @@ using SHDocVw;
 				return;
 
 
-			string param1 = args[curCommLine];
+			string settingsName = args[curCommLine];
 
 			// when command line used, start wwith ConfigView
 
 			MDICont.StartConfigView();
-			MDICont.Text = param1;
+			MDICont.Text = settingsName;
 
 
             // Assigned only when empty, so repeated calls for later settings names do not chain a
@@ -279,7 +279,7 @@ using SHDocVw;
 
 			// Loads the named settings set into the view, which RunUpLoadStart then relies on
 			// through ConfigView.JobsParams.
-			MDICont.ConfView.AllSettingsLoad(param1); 
+			MDICont.ConfView.AllSettingsLoad(settingsName); 
 			
 			//логика upload с параметаром!!! 1 пакет грузится в однопоточном приложении
 			MethodInvoker mi = new MethodInvoker(this.RunUpLoadStart);
@@ -341,14 +341,14 @@ using SHDocVw;
 			for (int i = 2; i < args.Length; i ++)
 			{
 
-			string param1 = args[i]; 
+			string settingsName = args[i]; 
 
 				//форсируем настройки
-				param1 =  ut.AppPath()+"\\"+DialogAllSettings.AllSettingsDirs+"\\"+param1+DialogAllSettings.AllSettingsExt; 
+				settingsName =  ut.AppPath()+"\\"+DialogAllSettings.AllSettingsDirs+"\\"+settingsName+DialogAllSettings.AllSettingsExt; 
 
 				// The path built just above joins the application directory, the settings
 				// directory and the extension, so "a" becomes AppPath\<dir>\a<ext>.
-				ConfigView.JobsParams = IXUTIL.JobsUploadParams.Load(param1);
+				ConfigView.JobsParams = IXUTIL.JobsUploadParams.Load(settingsName);
 				MDICont.ConfView.LoadData();
 
 				if (ConfigView.JobsParams.UploadSrcSubsetID == 0)
