@@ -836,7 +836,7 @@ bool StopUpload = false;
 					break;
 				}
 
-				string srcName = (string)chkedLst[i] ;
+				string srcName = chkedLst[i] ;
 				ut.Trc(srcName + " " + keyword + " " + locState + " " + locCity);
 
 				// A relative path, so it resolves against the process's current directory. For

@@ -289,13 +289,11 @@ function document_onsubmit(){
  /// hover handlers defined here are never attached. The form has no onsubmit handler.
  /// </summary>
  public void DetailsHeader(TStr buf) {
-            // Same value the constructor stores in HTMLDir, derived again from HTMLFileName.
-            string ImgDir = Path.GetDirectoryName(HTMLFileName);
             buf.add(new String[]{ "<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.0 Transitional//EN\">",
             "<TITLE>Evtato</TITLE>",
             "<meta content=\"JavaScript\" name=\"vs_defaultClientScript\">",
             "<HTML><HEAD>",
-            "<LINK href='"+ImgDir+"\\CSS\\evtato.css' rel='stylesheet'>",
+            "<LINK href='"+HTMLDir+"\\CSS\\evtato.css' rel='stylesheet'>",
             "<STYLE>\r\n\t    .HeadBtn { FONT-WEIGHT: bolder; FONT-SIZE: 7pt; COLOR: black; BACKGROUND-COLOR:#dfe4e8; font-variant:small-caps; }\r\n\t    SPAN { COLOR:dodgerblue; FONT-SIZE:10pt; }\r\n\t    .TitleMain { cursor: default; }\r\n       </STYLE>",
             @"<script language='javascript' id='clientEventHandlersJS'>",
             @"

@@ -513,8 +513,8 @@ namespace EvtaTo
         public void Navigate( AxWebBrowser WebBrowser, params object[] data )
         {
             string url = data.Length > 0 && data[0] is string ? (string)data[0] : "about:blank";
-            object target = data.Length > 1 && data[1] is string ? (string)data[1] : "";
-            object flags = data.Length > 2 && data[2] is string ? (string)data[2] : "";
+            object target = data.Length > 1 && data[1] is string ? data[1] : "";
+            object flags = data.Length > 2 && data[2] is string ? data[2] : "";
             object post=new string(' ', 0);
             // A string post body gets a form Content-Type header added if none is present, and
             // each character is stored as one byte, so "a=1&b=2" becomes 7 bytes.
@@ -539,7 +539,7 @@ namespace EvtaTo
             // In the ActiveX Navigate order (URL, Flags, TargetFrameName, PostData, Headers),
             // header goes in the second slot, defaulting to 0, and the header string built in
             // flags goes last.
-            object header = data.Length > 4 ? (object)data[4] : (object)0;
+            object header = data.Length > 4 ? data[4] : 0;
             WebBrowser.Navigate(url, ref header, ref target, ref post, ref flags);
             // The browser's DocumentComplete puts the cursor back to default.
             this.Cursor = Cursors.WaitCursor;
@@ -599,7 +599,7 @@ namespace EvtaTo
             if( Ddoc == null )
                 return;
             
-            IHTMLElementCollection	els = (IHTMLElementCollection)(Ddoc.doc3.getElementsByTagName("INPUT"));
+            IHTMLElementCollection	els = Ddoc.doc3.getElementsByTagName("INPUT");
             
             foreach (IHTMLElement el in els)
             {
@@ -626,14 +626,12 @@ namespace EvtaTo
         private string GetValue(string name)
         {
             string rc = "";
-            IHTMLElementCollection	els = (IHTMLElementCollection)(Ddoc.doc3.getElementsByName(name));
+            IHTMLElementCollection	els = Ddoc.doc3.getElementsByName(name);
             foreach (IHTMLElement el in els)
             {
                 try
                 {
-                    object val =   el.getAttribute("value",0);
-                    rc =  (string)val;                     
-                    return rc;
+                    return (string)el.getAttribute("value",0);
                 }
                 catch(Exception ex)
                 {
@@ -649,12 +647,9 @@ namespace EvtaTo
         /// </summary>
         private void DHTMLEvtClick(IHTMLEventObj e, DHTMLDoc src_doc)
         {
-            string action = "";
-            string val1 = "";
-            string val2 = "";
-            action = GetValue("hdnAction");
-            val1 = GetValue("hdnVal1");
-            val2 = GetValue("hdnVal2");
+            string action = GetValue("hdnAction");
+            string val1 = GetValue("hdnVal1");
+            string val2 = GetValue("hdnVal2");
 
             ProcessEvent(action,val1,val2);
 
@@ -877,7 +872,7 @@ namespace EvtaTo
 
             if(val != ViewParam.SubsetID)
             {
-                ViewParam.SubsetID = (int)obj;
+                ViewParam.SubsetID = val;
             }
             SetTitle();
             LoadPage();
@@ -899,8 +894,7 @@ namespace EvtaTo
             cbxSubsets.ValueMember = "ID";
             for (int i=0;i < cbxSubsets.Items.Count;i++)
             {
-                object obj = cbxSubsets.Items[i];
-                DataRowView drv = obj as DataRowView;
+                DataRowView drv = cbxSubsets.Items[i] as DataRowView;
                 
                 drv["Name"] = ((string)drv["Name"]).Trim();
             }
@@ -917,7 +911,6 @@ namespace EvtaTo
              object item = cbxSubsets.SelectedItem;
             if(item == null)
                 return;
-            string full_str = item.ToString();
             DataRowView drv = item as DataRowView;
             if(drv==null)
                 return;

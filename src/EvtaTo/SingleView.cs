@@ -147,7 +147,7 @@ namespace EvtaTo
 					if (((string)hdrs).IndexOf("Content-Type:") < 0)
 						hdrs = hdrs + "Content-Type: application/x-www-form-urlencoded\r\n";
 					s = (string)(data[3]);
-					post = new byte[(uint)s.Length];
+					post = new byte[s.Length];
 					for (i=0; i<s.Length; i++) ((byte[])post)[i] = (byte)s[i];
 				}
 			}
@@ -299,8 +299,7 @@ namespace EvtaTo
 		private  void   LoadPage(TStr buf){
 
 			LoadHeader(buf);
-			string s1 = "<a href=javascript:SubmitMe('Reload','10');>Reload</a>";
-			buf.add(s1);
+			buf.add("<a href=javascript:SubmitMe('Reload','10');>Reload</a>");
 			buf.add(
 				"<table  id='tblMain2' width='760' cellSpacing='0' cellPadding='0' border='1'>\r\n" +
 				"             <tr class='AlternatingItemStyle'>  \r\n" +

@@ -306,9 +306,7 @@ namespace EvtaTo
 		/// </summary>
 		public int MyGetImageIndexForRow(int rowID)
 		{
-			int v = rowID;
-
-			switch (v)
+			switch (rowID)
 			{
 				case 1:
 					return 0;
@@ -456,13 +454,7 @@ namespace EvtaTo
 				DataView dv = (DataView)dataGrid1.DataSource;
 				if (cell.RowNumber >= dv.Table.Rows.Count)
 					return;
-				string  tval =dv.Table.Rows[cell.RowNumber][cell.ColumnNumber].ToString();
 						dataGrid1.Select(rn); // to update for click down
-				BindingManagerBase bm = this.BindingContext[dataGrid1.DataSource,dataGrid1.DataMember];
-				DataRow dr = ((DataRowView)bm.Current).Row;
-				string val = dr[cell.ColumnNumber].ToString();
-
-				string s =	tval + "  " +val;
 			}
 			else
 				IXUTIL.ut.Trace("Type->:" + o.GetType().ToString(), IXUTIL.ut.l.Corb);
@@ -663,9 +655,7 @@ namespace EvtaTo
 			try
 			{
 				DataRow dr = ((DataView)cm.List)[rowNum].Row;
-				object o = dr[colNum];
-				int v = (int) o;
-				return v;
+				return (int)dr[colNum];
 
 			}
 			catch(Exception ex)

@@ -360,7 +360,7 @@ using SHDocVw;
 					{
 						System.Threading.Thread.Sleep(1100); //wait to jobs
 					}
-					while ((MDICont.ConfView.CP_EXIST == true));
+					while (MDICont.ConfView.CP_EXIST);
 				}
 				else
 				{ 
