@@ -163,7 +163,7 @@ namespace EvtaToTests
 						ComboBox c = Find<ComboBox>(f);
 						if (c != null)
 							c.SelectedIndex = c.Items.IndexOf(value);
-						else
+						else if (value != null)
 							Find<TextBox>(f).Text = value;
 						f.AcceptButton.PerformClick();
 						return;
@@ -341,6 +341,15 @@ namespace EvtaToTests
 			Answer("Renamed", () => grid.ContextMenu.MenuItems[1].PerformClick(), f => f is InputDialog);
 			dv = (System.Data.DataView)grid.DataSource;
 			Assert.AreEqual(new object[] { "Renamed", "Second" }, new object[] { dv.Table.Select("ID = 100")[0]["Name"], dv.Table.Select("ID = 101")[0]["Name"] });
+
+			// Delete Folder on the last row (answered Yes), then a right-click on the first row
+			grid.CurrentRowIndex = dv.Count - 1;
+			object last = dv[dv.Count - 1]["ID"];
+			Answer(null, () => grid.ContextMenu.MenuItems[3].PerformClick(), f => f.GetType().Name == "MessageBoxForm");
+			dv = (System.Data.DataView)grid.DataSource;
+			Assert.AreEqual(0, dv.Table.Select("ID = " + last).Length);
+			Rectangle cell = grid.GetCellBounds(0, 1);
+			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 2, cell.Y + 2, 0) });
 			dlg.Close();
 		}
 

@@ -545,6 +545,7 @@ namespace EvtaTo
 			if (MessageBox.Show("Delete '" + SelName + "' folder?",  "" , MessageBoxButtons.YesNo) == DialogResult.No)
 				return;
 			dbobj.SubsetDelete(SelID);
+			dataGrid1.UnSelect(dataGrid1.CurrentRowIndex);
 			LoadData();
 		}
 		private void menuDeleteJobs_Click(object sender, System.EventArgs e)
