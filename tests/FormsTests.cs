@@ -333,7 +333,8 @@ namespace EvtaToTests
 				if (grid.HitTest(30, y).Type == DataGrid.HitTestType.ColumnHeader)
 					head = new Point(30, y);
 			Cursor.Position = grid.PointToScreen(head);
-			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, head.X, head.Y, 0) });
+			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			mouseDown.Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, head.X, head.Y, 0) });
 			dv = (System.Data.DataView)grid.DataSource;
 			for (int i = 0; i < dv.Count; i++)
 				if ((string)dv[i]["Name"] == "My Folder")
@@ -349,7 +350,7 @@ namespace EvtaToTests
 			dv = (System.Data.DataView)grid.DataSource;
 			Assert.AreEqual(0, dv.Table.Select("ID = " + last).Length);
 			Rectangle cell = grid.GetCellBounds(0, 1);
-			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 2, cell.Y + 2, 0) });
+			mouseDown.Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 2, cell.Y + 2, 0) });
 			dlg.Close();
 		}
 
